@@ -1,0 +1,10 @@
+using Microsoft.Xna.Framework.Net;
+
+namespace BrariRa.Matchmaking
+{
+    public class MatchProgress
+    {
+        public MatchStatus Status;
+        public NetworkSession Session;
+    }
+}

@@ -1,0 +1,12 @@
+namespace BrariRa.Matchmaking
+{
+    public enum MatchStatus
+    {
+        Waiting,
+        Matched,
+        LookingForLobby,
+        Error,
+        UserCancelled
+    }
+
+}

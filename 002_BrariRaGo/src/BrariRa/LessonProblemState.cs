@@ -168,7 +168,7 @@ namespace BrariRa.Go
                         goban.PushZobristHash();
                         MoveResult result = goban.PlaceStone(player.CursorLocation, player.StoneColor);
 
-                        if (result != MoveResult.Success)
+                        if (result != MoveResult.LegalMove)
                         {
                             goban.PopZobristHash();
                             return;

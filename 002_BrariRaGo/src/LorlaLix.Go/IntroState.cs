@@ -54,7 +54,7 @@ namespace BrariRa.Go
         public IntroState()
             : base(Flags.CreateContentManager)
         {
-            effect = new BasicEffect(GraphicsDevice, null);
+            effect = new BasicEffect(GraphicsDevice);
 
             indices = new int[] { 0, 1, 3, 0, 3, 2, 4, 5, 7, 4, 7, 6 };
 
@@ -92,18 +92,18 @@ namespace BrariRa.Go
                 new Vector3(0, 0, 1),
                 new Vector2(1, 1));
 
-            vertexDeclaration = new VertexDeclaration(GraphicsDevice,
-                VertexPositionNormalTexture.VertexElements);
+            vertexDeclaration = new VertexDeclaration(
+                VertexPositionNormalTexture.VertexDeclaration.GetVertexElements());
 
             vertexBuffer = new VertexBuffer(GraphicsDevice,
-                vertices.Length * VertexPositionNormalTexture.SizeInBytes,
+                vertexDeclaration, vertices.Length,
                 BufferUsage.None);
             vertexBuffer.SetData<VertexPositionNormalTexture>(vertices);
 
             indexBuffer = new IndexBuffer(GraphicsDevice,
-                4 * indices.Length,
-                BufferUsage.None,
-                IndexElementSize.ThirtyTwoBits);
+                IndexElementSize.ThirtyTwoBits,
+                indices.Length,
+                BufferUsage.None);
             indexBuffer.SetData<int>(indices);
 
             world = Matrix.Identity;
@@ -171,29 +171,24 @@ namespace BrariRa.Go
                 isLoaded = true;
             }
 
-            GraphicsDevice.RenderState.CullMode = CullMode.None;
-            GraphicsDevice.VertexDeclaration = vertexDeclaration;
-            GraphicsDevice.Vertices[0].SetSource(vertexBuffer, 0,
-                VertexPositionNormalTexture.SizeInBytes);
+            GraphicsDevice.RasterizerState = RasterizerState.CullNone;
+            GraphicsDevice.BlendState = BlendState.NonPremultiplied;
+            GraphicsDevice.SetVertexBuffer(vertexBuffer);
             GraphicsDevice.Indices = indexBuffer;
             GraphicsDevice.Clear(backgroundColor);
-            GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
-            GraphicsDevice.RenderState.DepthBufferEnable = false;
+            GraphicsDevice.DepthStencilState = DepthStencilState.None;
 
             effect.Parameters["World"].SetValue(world);
             effect.Parameters["tex"].SetValue(logo);
             effect.Parameters["alpha"].SetValue(opacity);
 
-            effect.Begin();
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
             {
-                pass.Begin();
+                pass.Apply();
                 GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList,
                     0, 0, 4, 0, 2);
-                pass.End();
             }
             
-            effect.End();
 
             SpriteBatch.Begin();
             {

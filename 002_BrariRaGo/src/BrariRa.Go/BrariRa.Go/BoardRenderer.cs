@@ -83,9 +83,8 @@ namespace BrariRa.Go
             stoneShadowDepthMapper.Parameters["LightPosition"].SetValue(PointLightSource);
             stoneShadowDepthMapper.Parameters["FarClip"].SetValue(DepthMapFarClip);
             lightTarget = new RenderTarget2D(BoardRenderer.game.GraphicsDevice,
-                ShadowMapSize, ShadowMapSize, 1, SurfaceFormat.Color);
-            shadowStencilBuffer = new DepthStencilBuffer(BoardRenderer.game.GraphicsDevice,
-                ShadowMapSize, ShadowMapSize, BoardRenderer.game.GraphicsDevice.DepthStencilBuffer.Format);
+                ShadowMapSize, ShadowMapSize, false, SurfaceFormat.Color,
+                BoardRenderer.game.GraphicsDevice.PresentationParameters.DepthStencilFormat);
 
             // INITIALIZE OBJECT MEMBERS 
             goban = null;
@@ -211,12 +210,9 @@ namespace BrariRa.Go
         {
             if (goban == null) return;
 
-            game.GraphicsDevice.RenderState.CullMode = CullMode.CullClockwiseFace;
-            game.GraphicsDevice.RenderState.AlphaBlendEnable = false;
-            game.GraphicsDevice.RenderState.AlphaTestEnable = false;
-            game.GraphicsDevice.RenderState.DepthBufferEnable = true;
-            game.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
-            game.GraphicsDevice.RenderState.SeparateAlphaBlendEnabled = false;
+            game.GraphicsDevice.RasterizerState = RasterizerState.CullClockwise;
+            game.GraphicsDevice.BlendState = BlendState.Opaque;
+            game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 
             // figure out where currently selected intersection is in 3d, so I can place spotlight
             Matrix mainStoneMatrix = StoneViewTransformer.GetStoneWorldMatrix(cursorLocation, transformerMode);
@@ -267,10 +263,8 @@ namespace BrariRa.Go
                 currentBoardEffect.Parameters["AmbientLight"].SetValue(DimAmbientLight);
             }
 
-            game.GraphicsDevice.VertexDeclaration = boardModel.Meshes[0].MeshParts[0].VertexDeclaration;
-            game.GraphicsDevice.Vertices[0].SetSource(boardModel.Meshes[0].VertexBuffer,
-                boardModel.Meshes[0].MeshParts[0].StreamOffset, boardModel.Meshes[0].MeshParts[0].VertexStride);
-            game.GraphicsDevice.Indices = boardModel.Meshes[0].IndexBuffer;
+            game.GraphicsDevice.SetVertexBuffer(boardModel.Meshes[0].MeshParts[0].VertexBuffer);
+            game.GraphicsDevice.Indices = boardModel.Meshes[0].MeshParts[0].IndexBuffer;
 
             currentBoardEffect.Parameters["ShadowMap"].SetValue(shadowMap);
             currentBoardEffect.Parameters["World"].SetValue(boardWorldMatrix);
@@ -281,7 +275,7 @@ namespace BrariRa.Go
 
 
             // DRAW SCENE: WALLS, GLOWS, SIGNS
-            game.GraphicsDevice.RenderState.CullMode = CullMode.None;
+            game.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
 
             sceneEffect.Parameters["World"].SetValue(sceneWorldMatrix);
             sceneEffect.Parameters["View"].SetValue(camera.GetViewMatrix());
@@ -304,25 +298,19 @@ namespace BrariRa.Go
 
 
             // FLOOR
-            game.GraphicsDevice.VertexDeclaration = new VertexDeclaration(game.GraphicsDevice,
-                VertexPositionNormalTexture.VertexElements);
             sceneEffect.Parameters["World"].SetValue(floorMatrix);
             sceneEffect.Parameters["Texture"].SetValue(floorTex);
             sceneEffect.Parameters["GlowMap"].SetValue(floorGlowMap);
-            sceneEffect.Begin();
             foreach (EffectPass pass in sceneEffect.CurrentTechnique.Passes)
             {
-                pass.Begin();
+                pass.Apply();
 
                 game.GraphicsDevice.DrawUserIndexedPrimitives<VertexPositionNormalTexture>(PrimitiveType.TriangleList,
                     floorVertices, 0, floorVertices.Length, floorIndices, 0, floorIndices.Length / 3);
-
-                pass.End();
             }
-            sceneEffect.End();
 
 
-            game.GraphicsDevice.RenderState.CullMode = CullMode.CullClockwiseFace;
+            game.GraphicsDevice.RasterizerState = RasterizerState.CullClockwise;
 
 
             if (stateType == StateType.Playing)
@@ -337,13 +325,11 @@ namespace BrariRa.Go
             }
 
 
-            game.GraphicsDevice.RenderState.AlphaBlendEnable = true;
+            game.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
 
             // set stones
-            game.GraphicsDevice.VertexDeclaration = stoneModel.Meshes[0].MeshParts[0].VertexDeclaration;
-            game.GraphicsDevice.Vertices[0].SetSource(stoneModel.Meshes[0].VertexBuffer,
-                stoneModel.Meshes[0].MeshParts[0].StreamOffset, stoneModel.Meshes[0].MeshParts[0].VertexStride);
-            game.GraphicsDevice.Indices = stoneModel.Meshes[0].IndexBuffer;
+            game.GraphicsDevice.SetVertexBuffer(stoneModel.Meshes[0].MeshParts[0].VertexBuffer);
+            game.GraphicsDevice.Indices = stoneModel.Meshes[0].MeshParts[0].IndexBuffer;
 
             BoardLocation boardLocation = new BoardLocation(1, 1);
             for (int i = 0; i < goban.size; i++)
@@ -360,13 +346,13 @@ namespace BrariRa.Go
                     if (markedStones.ContainsKey(boardLocation) && markedStones[boardLocation] == MarkType.Dead)
                     {
                         currentStoneEffect.Parameters["alpha"].SetValue(MarkedStoneAlpha);
-                        if (game.GraphicsDevice.RenderState.DepthBufferWriteEnable)
-                            game.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
+                        if (game.GraphicsDevice.DepthStencilState.DepthBufferWriteEnable)
+                            game.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
                     }
                     else
                     {
-                        if (!game.GraphicsDevice.RenderState.DepthBufferWriteEnable)
-                            game.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
+                        if (!game.GraphicsDevice.DepthStencilState.DepthBufferWriteEnable)
+                            game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
                         currentStoneEffect.Parameters["alpha"].SetValue(1f);
                     }
 
@@ -393,8 +379,8 @@ namespace BrariRa.Go
             }
 
             // set cursor
-            if (game.GraphicsDevice.RenderState.DepthBufferWriteEnable)
-                game.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
+            if (game.GraphicsDevice.DepthStencilState.DepthBufferWriteEnable)
+                game.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
 
 
             Model cursor = null;
@@ -420,8 +406,8 @@ namespace BrariRa.Go
                 RenderModelWithEffect(cursor, currentCursorEffect);
 
 
-            game.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
-            game.GraphicsDevice.RenderState.AlphaBlendEnable = false;
+            game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+            game.GraphicsDevice.BlendState = BlendState.Opaque;
         }
 
 
@@ -430,9 +416,7 @@ namespace BrariRa.Go
             // Draw Shadowmap
             Viewport storeVp = game.GraphicsDevice.Viewport;
 
-            game.GraphicsDevice.SetRenderTarget(0, lightTarget);
-            DepthStencilBuffer originalStencilBuffer = game.GraphicsDevice.DepthStencilBuffer;
-            game.GraphicsDevice.DepthStencilBuffer = shadowStencilBuffer;
+            game.GraphicsDevice.SetRenderTarget(lightTarget);
             game.GraphicsDevice.Clear(Color.White);
 
             BoardLocation boardLocation = new BoardLocation(1, 1);
@@ -472,33 +456,25 @@ namespace BrariRa.Go
                 }
             }
 
-            game.GraphicsDevice.DepthStencilBuffer = originalStencilBuffer;
-
-            game.GraphicsDevice.SetRenderTarget(0, null);
+            game.GraphicsDevice.SetRenderTarget(null);
             game.GraphicsDevice.Viewport = storeVp;
 
-            return lightTarget.GetTexture();
+            return lightTarget;
         }
 
         private void RenderModelWithEffect(Model model, Effect effect)
         {
             ModelMeshPart mmp = model.Meshes[0].MeshParts[0];
-            game.GraphicsDevice.VertexDeclaration = model.Meshes[0].MeshParts[0].VertexDeclaration;
-            game.GraphicsDevice.Vertices[0].SetSource(model.Meshes[0].VertexBuffer,
-                model.Meshes[0].MeshParts[0].StreamOffset, model.Meshes[0].MeshParts[0].VertexStride);
-            game.GraphicsDevice.Indices = model.Meshes[0].IndexBuffer;
+            game.GraphicsDevice.SetVertexBuffer(mmp.VertexBuffer);
+            game.GraphicsDevice.Indices = mmp.IndexBuffer;
 
-            effect.Begin();
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
             {
-                pass.Begin();
+                pass.Apply();
 
-                game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, mmp.BaseVertex, 0,
+                game.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, mmp.VertexOffset, 0,
                     mmp.NumVertices, mmp.StartIndex, mmp.PrimitiveCount);
-
-                pass.End();
             }
-            effect.End();
         }
 
         /// <summary>
@@ -536,7 +512,6 @@ namespace BrariRa.Go
         private Texture2D boardTex;
 
         private RenderTarget2D lightTarget;
-        private DepthStencilBuffer shadowStencilBuffer;
 
         private readonly VertexPositionNormalTexture[] floorVertices;
         private readonly int[] floorIndices;

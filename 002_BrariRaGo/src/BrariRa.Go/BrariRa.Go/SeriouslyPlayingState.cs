@@ -74,7 +74,7 @@ namespace BrariRa.Go
         private void PlayerActionPerformed(PlayerAction playerAction)
         {
             // if the player is moving the cursor and the option is enabled, center on the cursor
-            if(playerAction.ActionType == ActionType.CursorMove && centerOnCursor)
+            if(playerAction.ActionType == ActionType.CursorMovement && centerOnCursor)
             {
                 UpdateCamera();
                 return;
@@ -83,7 +83,7 @@ namespace BrariRa.Go
             if (playerAction.ActionType == ActionType.StonePlacement)
             {
                 var res = goban.PlaceStone(playerAction.Player.CursorLocation, playerAction.Player.StoneColor);
-                if (res == MoveResult.SUCCESS)
+                if (res == MoveResult.LegalMove)
                 {
                     // play the appropriate sound
                     SoundManager.Instance.PlayFX(SoundFX.StonePlace);

@@ -173,11 +173,11 @@ namespace BrariRa.Go
 			}
 
 			if (captures.ContainsKey(StoneColor.White)) {
-				white -= captures[StoneColor.White];
+				white += captures[StoneColor.White];
 			}
 			
 			if (captures.ContainsKey(StoneColor.Black)) {
-				black -= captures[StoneColor.Black];
+				black += captures[StoneColor.Black];
 			}
 
 			if (size == KOMI_SIZE) {

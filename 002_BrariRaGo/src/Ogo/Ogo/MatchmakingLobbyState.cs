@@ -105,7 +105,7 @@ namespace BrariRa.Go
             controllingPlayer = controller;
             peerLabels = new PeerLabel[NUMBER_OF_PEER_LABELS];
 
-            progress = Matchmaker.Instance.GetMatch(gameComparison, new int[] { fineDifficulty }, controller.Gamer, matchFoundCallback);
+            progress = Matchmaker.Instance.GetMatch(gameComparison, new int[] { fineDifficulty }, controller.Gamer as SignedInGamer, matchFoundCallback);
 
             Matchmaker.Instance.InvitedToGameCallback = invitedToGameCallback;
             Matchmaker.Instance.InviteDeclinedCallback = inviteDeclinedCallback;
@@ -562,11 +562,11 @@ namespace BrariRa.Go
             }
             else
             {
-                if (progress.Status == MatchStatus.Searching)
+                if (progress.Status == MatchStatus.LookingForLobby)
                 {
                     SpriteBatch.DrawString(font, SEARCHING_FOR_LOBBY_MESSAGE, peerLabels[4].Position, Color.White, 0, peerLabels[4].Origin, peerLabels[4].Scale, SpriteEffects.None, 0f);
                 }
-                else if (progress.Status == MatchStatus.NotStarted)
+                else if (progress.Status == MatchStatus.Waiting)
                 {
                     SpriteBatch.DrawString(font, NO_PLAYERS_MESSAGE, peerLabels[4].Position, Color.White, 0, peerLabels[4].Origin, peerLabels[4].Scale, SpriteEffects.None, 0f);
                 }

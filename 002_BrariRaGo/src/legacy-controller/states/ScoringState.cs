@@ -35,7 +35,7 @@ namespace BrariRa.Go
 
         private void PlayerActionPerformed(PlayerAction playerAction)
         {
-            if (playerAction.ActionType == ActionType.Move)
+            if (playerAction.ActionType == ActionType.CursorMovement)
             {
                 if (this.centerOnCursor)
                 {

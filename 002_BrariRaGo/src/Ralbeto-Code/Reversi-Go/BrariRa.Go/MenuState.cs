@@ -26,7 +26,7 @@ namespace BrariRa.Go
             }
         }
 
-        private static readonly Color INACTIVE_COLOR = new Color(255, 255, 255, 128);
+        private static readonly Color INACTIVE_COLOR = new Color(128, 128, 128, 128);
 
         protected readonly MenuState.MenuItem[] menuItems;
         private TextBlock menuTitle;

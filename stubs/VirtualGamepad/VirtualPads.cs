@@ -1,0 +1,368 @@
+// Stand-in for an Xbox 360 controller: up to four virtual SDL game controllers that
+// MonoGame's GamePad.GetState(PlayerIndex) sees as connected pads, driven from code.
+
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace BrariRa.VirtualGamepad
+{
+    /// <summary>Controller buttons; the values are SDL_GameControllerButton, which is also
+    /// the virtual joystick button index SDL's automatic mapping uses.</summary>
+    public enum PadButton
+    {
+        A = 0,
+        B = 1,
+        X = 2,
+        Y = 3,
+        Back = 4,
+        BigButton = 5,
+        Start = 6,
+        LeftStick = 7,
+        RightStick = 8,
+        LeftShoulder = 9,
+        RightShoulder = 10,
+        DPadUp = 11,
+        DPadDown = 12,
+        DPadLeft = 13,
+        DPadRight = 14,
+    }
+
+    /// <summary>Virtual pads. Pad numbers are 0-based and follow PlayerIndex
+    /// (virtual pads come after any real controller that is plugged in).</summary>
+    public static class VirtualPads
+    {
+        /// <summary>Most pads that can be attached, as on the Xbox 360.</summary>
+        public const int MaxPads = 4;
+
+        // Axis order of SDL's automatic mapping for virtual controllers (SDL_GameControllerAxis).
+        private const int AxisLeftX = 0;
+        private const int AxisLeftY = 1;
+        private const int AxisRightX = 2;
+        private const int AxisRightY = 3;
+        private const int AxisLeftTrigger = 4;
+        private const int AxisRightTrigger = 5;
+        private const int AxisCount = 6;
+        private const int ButtonCount = 15;
+
+        // Sync guards the pad state and is taken inside SDL callbacks: never call SDL while
+        // holding it. InitSync serialises attaching, around SDL calls.
+        private static readonly object Sync = new object();
+        private static readonly object InitSync = new object();
+        private static readonly IntPtr[] Joysticks = new IntPtr[MaxPads];
+        private static readonly byte[,] Buttons = new byte[MaxPads, ButtonCount];
+        private static readonly short[,] Axes = new short[MaxPads, AxisCount];
+        private static int count;
+        private static bool initialized;
+        private static bool keyboard;
+
+        /// <summary>Number of attached virtual pads.</summary>
+        public static int Count
+        {
+            get
+            {
+                lock (Sync)
+                {
+                    return count;
+                }
+            }
+        }
+
+        /// <summary>Attaches virtual pads until <paramref name="padCount"/> are attached; works before
+        /// or after MonoGame initialized SDL. Disposing a Game quits SDL and drops the pads, so call
+        /// it again before the next Game in the same process. Returns the number attached.</summary>
+        public static int Attach(int padCount)
+        {
+            if (padCount < 0 || padCount > MaxPads)
+            {
+                throw new ArgumentOutOfRangeException(nameof(padCount), "0 to " + MaxPads + " pads.");
+            }
+
+            lock (InitSync)
+            {
+                if (padCount > 0)
+                {
+                    EnsureSdl();
+                }
+
+                while (Count < padCount)
+                {
+                    int pad = Count;
+                    lock (Sync)
+                    {
+                        Reset(pad);
+                    }
+
+                    IntPtr joystick;
+                    unsafe
+                    {
+                        // No name: a name containing "Xbox" would make SDL pick its XInput mapping.
+                        var desc = new Sdl.VirtualJoystickDesc
+                        {
+                            Version = 1,
+                            Type = Sdl.JoystickTypeGameController,
+                            NAxes = AxisCount,
+                            NButtons = ButtonCount,
+                            UserData = (IntPtr)pad,
+                            Update = &OnSdlUpdate,
+                        };
+                        int device = Sdl.JoystickAttachVirtualEx(&desc);
+                        joystick = device < 0 ? IntPtr.Zero : Sdl.JoystickOpen(device);
+                    }
+
+                    if (joystick == IntPtr.Zero)
+                    {
+                        throw new InvalidOperationException("VirtualGamepad: cannot attach a pad: " + Sdl.GetError());
+                    }
+
+                    lock (Sync)
+                    {
+                        Joysticks[pad] = joystick;
+                        count++;
+                    }
+                }
+
+                return Count;
+            }
+        }
+
+        /// <summary>Presses a button or d-pad direction.</summary>
+        public static void Press(int pad, PadButton button)
+        {
+            SetButton(pad, button, true);
+        }
+
+        /// <summary>Releases a button or d-pad direction.</summary>
+        public static void Release(int pad, PadButton button)
+        {
+            SetButton(pad, button, false);
+        }
+
+        /// <summary>Sets a button or d-pad direction.</summary>
+        public static void SetButton(int pad, PadButton button, bool pressed)
+        {
+            if ((int)button < 0 || (int)button >= ButtonCount)
+            {
+                throw new ArgumentOutOfRangeException(nameof(button));
+            }
+
+            lock (Sync)
+            {
+                Check(pad);
+                Buttons[pad, (int)button] = pressed ? (byte)1 : (byte)0;
+            }
+
+            Flush();
+        }
+
+        /// <summary>Sets the left stick, XNA convention: -1..1, Y up is positive.</summary>
+        public static void SetLeftStick(int pad, float x, float y)
+        {
+            SetAxis(pad, AxisLeftX, StickValue(x));
+            SetAxis(pad, AxisLeftY, StickValue(-y));
+            Flush();
+        }
+
+        /// <summary>Sets the right stick (camera), XNA convention: -1..1, Y up is positive.</summary>
+        public static void SetRightStick(int pad, float x, float y)
+        {
+            SetAxis(pad, AxisRightX, StickValue(x));
+            SetAxis(pad, AxisRightY, StickValue(-y));
+            Flush();
+        }
+
+        /// <summary>Sets the left trigger, 0..1.</summary>
+        public static void SetLeftTrigger(int pad, float value)
+        {
+            SetAxis(pad, AxisLeftTrigger, TriggerValue(value));
+            Flush();
+        }
+
+        /// <summary>Sets the right trigger, 0..1.</summary>
+        public static void SetRightTrigger(int pad, float value)
+        {
+            SetAxis(pad, AxisRightTrigger, TriggerValue(value));
+            Flush();
+        }
+
+        /// <summary>Releases every button, centres the sticks and lets go of the triggers.</summary>
+        public static void ReleaseAll(int pad)
+        {
+            lock (Sync)
+            {
+                Check(pad);
+                Reset(pad);
+            }
+
+            Flush();
+        }
+
+        /// <summary>Maps the keyboard onto pads 1 and 2 (see <see cref="KeyboardMap"/>); it stays
+        /// mapped when <see cref="Attach"/> brings the pads back after an SDL_Quit.</summary>
+        public static void InstallKeyboard()
+        {
+            lock (InitSync)
+            {
+                keyboard = true;
+                EnsureSdl();
+            }
+        }
+
+        /// <summary>Sets a button without touching SDL; SDL reads it at its next joystick update.</summary>
+        internal static void StoreButton(int pad, int button, bool pressed)
+        {
+            lock (Sync)
+            {
+                if (pad < count)
+                {
+                    Buttons[pad, button] = pressed ? (byte)1 : (byte)0;
+                }
+            }
+        }
+
+        /// <summary>Sets an axis without touching SDL; SDL reads it at its next joystick update.</summary>
+        internal static void StoreAxis(int pad, int axis, short value)
+        {
+            lock (Sync)
+            {
+                if (pad < count)
+                {
+                    Axes[pad, axis] = value;
+                }
+            }
+        }
+
+        internal static void StoreRightStick(int pad, float x, float y)
+        {
+            StoreAxis(pad, AxisRightX, StickValue(x));
+            StoreAxis(pad, AxisRightY, StickValue(-y));
+        }
+
+        internal static void StoreTrigger(int pad, bool right, bool pressed)
+        {
+            StoreAxis(pad, right ? AxisRightTrigger : AxisLeftTrigger, TriggerValue(pressed ? 1f : 0f));
+        }
+
+        private static short StickValue(float value)
+        {
+            value = Math.Clamp(value, -1f, 1f);
+            return (short)Math.Round(value < 0f ? value * 32768f : value * 32767f);
+        }
+
+        /// <summary>SDL maps a virtual trigger's full axis range (-32768..32767) onto 0..1.</summary>
+        private static short TriggerValue(float value)
+        {
+            value = Math.Clamp(value, 0f, 1f);
+            return (short)Math.Round(-32768f + value * 65535f);
+        }
+
+        private static void SetAxis(int pad, int axis, short value)
+        {
+            lock (Sync)
+            {
+                Check(pad);
+                Axes[pad, axis] = value;
+            }
+        }
+
+        /// <summary>Called by SDL (joystick lock held) when it polls the virtual pad: copies our state in.</summary>
+        [UnmanagedCallersOnly(CallConvs = new[] { typeof(CallConvCdecl) })]
+        private static void OnSdlUpdate(IntPtr userData)
+        {
+            int pad = (int)userData;
+            lock (Sync)
+            {
+                IntPtr joystick = Joysticks[pad];
+                if (joystick == IntPtr.Zero)
+                {
+                    return;
+                }
+
+                unsafe
+                {
+                    for (int i = 0; i < ButtonCount; i++)
+                    {
+                        Sdl.JoystickSetVirtualButton(joystick, i, Buttons[pad, i]);
+                    }
+
+                    for (int i = 0; i < AxisCount; i++)
+                    {
+                        Sdl.JoystickSetVirtualAxis(joystick, i, Axes[pad, i]);
+                    }
+                }
+            }
+        }
+
+        /// <summary>Makes SDL read the new state now, so GamePad.GetState sees it at once
+        /// rather than after the game's next event pump.</summary>
+        private static void Flush()
+        {
+            unsafe
+            {
+                Sdl.JoystickUpdate();
+            }
+        }
+
+        private static void EnsureSdl()
+        {
+            unsafe
+            {
+                if (initialized && Sdl.WasInit(Sdl.InitJoystick) == 0)
+                {
+                    // A Game was disposed (SDL_Quit): its pads and event watch are gone.
+                    lock (Sync)
+                    {
+                        Array.Clear(Joysticks);
+                        count = 0;
+                    }
+
+                    initialized = false;
+                    KeyboardMap.Forget();
+                }
+
+                if (!initialized)
+                {
+                    // Pads must work without window focus (tests, Xvfb); MonoGame sets this too, later.
+                    Sdl.SetHint("SDL_JOYSTICK_ALLOW_BACKGROUND_EVENTS", "1");
+
+                    // Ref-counted: MonoGame's own SDL_Init afterwards still works.
+                    if (Sdl.InitSubSystem(Sdl.InitJoystick | Sdl.InitGameController) != 0)
+                    {
+                        throw new InvalidOperationException("VirtualGamepad: SDL_InitSubSystem failed: " + Sdl.GetError());
+                    }
+
+                    initialized = true;
+                }
+            }
+
+            if (keyboard)
+            {
+                KeyboardMap.Install();
+            }
+        }
+
+        private static void Reset(int pad)
+        {
+            for (int i = 0; i < ButtonCount; i++)
+            {
+                Buttons[pad, i] = 0;
+            }
+
+            for (int i = 0; i < AxisCount; i++)
+            {
+                Axes[pad, i] = 0;
+            }
+
+            Axes[pad, AxisLeftTrigger] = short.MinValue;
+            Axes[pad, AxisRightTrigger] = short.MinValue;
+        }
+
+        private static void Check(int pad)
+        {
+            if (pad < 0 || pad >= count)
+            {
+                throw new ArgumentOutOfRangeException(nameof(pad), "Pad " + pad + " is not attached (" + count + " attached).");
+            }
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Threading;
+using Microsoft.Xna.Framework;
+
+namespace BrariRa.Go.Tests
+{
+    /// <summary>
+    /// The game as the program runs it; after each update it runs the calls the tests queued, on the game's thread.
+    /// </summary>
+    public class TestGame : GoGame
+    {
+        public readonly ConcurrentQueue<Action> Calls = new ConcurrentQueue<Action>();
+        public readonly List<Type> StatesSeen = new List<Type>();
+
+        public IGameState State
+        {
+            get { return currentState; }
+            set { currentState = value; }
+        }
+
+        protected override void Update(GameTime gameTime)
+        {
+            base.Update(gameTime);
+
+            if (StatesSeen.Count == 0 || StatesSeen[StatesSeen.Count - 1] != currentState.GetType())
+            {
+                StatesSeen.Add(currentState.GetType());
+            }
+
+            Action call;
+            while (Calls.TryDequeue(out call))
+            {
+                call();
+            }
+        }
+    }
+}

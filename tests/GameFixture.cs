@@ -116,10 +116,8 @@ namespace BrariRa.Go.Tests
         /// </summary>
         public void Frames(int count)
         {
-            for (int i = 0; i < count; i++)
-            {
-                Run(g => true);
-            }
+            long end = Run(g => g.Frame) + count;
+            Until(g => g.Frame >= end);
         }
 
         /// <summary>
@@ -147,10 +145,12 @@ namespace BrariRa.Go.Tests
         /// </summary>
         public void Press(int pad, PadButton button)
         {
-            Run(g => VirtualPads.Press(pad, button));
-            Frames(2);
-            Run(g => VirtualPads.Release(pad, button));
-            Frames(2);
+            Run(g =>
+            {
+                VirtualPads.Press(pad, button);
+                g.Later(2, () => VirtualPads.Release(pad, button));
+            });
+            Frames(4);
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace BrariRa.Go.Tests
             for (int i = 0; i < times; i++)
             {
                 Press(pad, direction);
-                Frames(7);
+                Frames(8);
             }
         }
 

@@ -13,6 +13,12 @@ namespace BrariRa.Go.Tests
     {
         public readonly ConcurrentQueue<Action> Calls = new ConcurrentQueue<Action>();
         public readonly List<Type> StatesSeen = new List<Type>();
+        private readonly List<KeyValuePair<long, Action>> scheduled = new List<KeyValuePair<long, Action>>();
+
+        /// <summary>
+        /// Updates run so far.
+        /// </summary>
+        public long Frame;
 
         public IGameState State
         {
@@ -29,11 +35,26 @@ namespace BrariRa.Go.Tests
                 StatesSeen.Add(currentState.GetType());
             }
 
+            Frame++;
+            foreach (KeyValuePair<long, Action> due in scheduled.FindAll(s => s.Key <= Frame))
+            {
+                scheduled.Remove(due);
+                due.Value();
+            }
+
             Action call;
             while (Calls.TryDequeue(out call))
             {
                 call();
             }
+        }
+
+        /// <summary>
+        /// Runs an action at the end of the update that comes the given number of updates from now.
+        /// </summary>
+        public void Later(int updates, Action action)
+        {
+            scheduled.Add(new KeyValuePair<long, Action>(Frame + updates, action));
         }
     }
 }

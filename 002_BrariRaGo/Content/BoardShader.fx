@@ -1,7 +1,7 @@
 // BoardShader: the Go board, lit by a point light (or the cursor's ring light while
 // scoring), darkened where the stones' shadow map is closer to the light.
-// (DesktopGL build: PlainEffectProcessor keeps these parameters; the shaders below are
-// what the Xbox 360 version compiled.)
+// (Placeholder written for the port. On DesktopGL, stubs/ContentTools' PlainEffectProcessor
+// keeps these parameters and draws with one plain shader instead of the functions below.)
 
 float4x4 World;
 float4x4 View;

@@ -1,6 +1,6 @@
 // StoneShadowDepthMapper: renders the stones' distance from the light into the shadow map.
-// (DesktopGL build: PlainEffectProcessor keeps these parameters; the shaders below are
-// what the Xbox 360 version compiled.)
+// (Placeholder written for the port. On DesktopGL, stubs/ContentTools' PlainEffectProcessor
+// keeps these parameters and draws with one plain shader instead of the functions below.)
 
 float4x4 World;
 float4x4 WorldLightViewProjection;

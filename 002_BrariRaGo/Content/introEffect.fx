@@ -1,6 +1,6 @@
 // introEffect: the spinning logo of the intro, fading out over the background colour.
-// (DesktopGL build: PlainEffectProcessor keeps these parameters; the shaders below are
-// what the Xbox 360 version compiled.)
+// (Placeholder written for the port. On DesktopGL, stubs/ContentTools' PlainEffectProcessor
+// keeps these parameters and draws with one plain shader instead of the functions below.)
 
 float4x4 Projection;
 float4x4 View;

@@ -362,7 +362,6 @@ namespace BrariRa.Go
                                  StateType.Playing);
 
             GraphicsDevice.Viewport = textViewport;
-            GraphicsDevice.Clear(Color.Black);
 
             SpriteBatch.Begin();
 

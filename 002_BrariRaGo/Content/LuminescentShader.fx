@@ -1,26 +1,36 @@
 // LuminescentShader: the glowing scoring cursor ring, drawn in flat white.
 // (Placeholder written for the port. On DesktopGL, stubs/ContentTools' PlainEffectProcessor
-// keeps these parameters and draws with one plain shader instead of the functions below.)
+// keeps these parameters and draws with the plain technique below.)
 
 float4x4 World;
 float4x4 View;
 float4x4 Projection;
 
-float4 LuminescentVS(float4 position : POSITION0) : POSITION0
+struct VertexOutput
 {
-    return mul(mul(mul(position, World), View), Projection);
+    float4 Position : POSITION0;
+    float2 TexCoord : TEXCOORD0;
+};
+
+VertexOutput PlainVS(float4 position : POSITION0, float2 texCoord : TEXCOORD0)
+{
+    VertexOutput output;
+    output.Position = mul(mul(mul(position, World), View), Projection);
+    output.TexCoord = texCoord;
+    return output;
 }
 
-float4 LuminescentPS() : COLOR0
+float4 PlainPS(VertexOutput input) : COLOR0
 {
-    return float4(1, 1, 1, 1);
+    float4 color = float4(1, 1, 1, 1);
+    return color;
 }
 
-technique Luminescent
+technique Plain
 {
     pass Pass0
     {
-        VertexShader = compile vs_2_0 LuminescentVS();
-        PixelShader = compile ps_2_0 LuminescentPS();
+        VertexShader = compile vs_2_0 PlainVS();
+        PixelShader = compile ps_2_0 PlainPS();
     }
 }

@@ -1,6 +1,6 @@
 // introEffect: the spinning logo of the intro, fading out over the background colour.
 // (Placeholder written for the port. On DesktopGL, stubs/ContentTools' PlainEffectProcessor
-// keeps these parameters and draws with one plain shader instead of the functions below.)
+// keeps these parameters and draws with the plain technique below.)
 
 float4x4 Projection;
 float4x4 View;
@@ -9,13 +9,9 @@ float4x4 World;
 texture tex;
 float alpha = 1;
 
-sampler TexSampler = sampler_state
+sampler TextureSampler = sampler_state
 {
     Texture = <tex>;
-    MinFilter = Linear;
-    MagFilter = Linear;
-    AddressU = Clamp;
-    AddressV = Clamp;
 };
 
 struct VertexOutput
@@ -24,7 +20,7 @@ struct VertexOutput
     float2 TexCoord : TEXCOORD0;
 };
 
-VertexOutput IntroVS(float4 position : POSITION0, float2 texCoord : TEXCOORD0)
+VertexOutput PlainVS(float4 position : POSITION0, float2 texCoord : TEXCOORD0)
 {
     VertexOutput output;
     output.Position = mul(mul(mul(position, World), View), Projection);
@@ -32,17 +28,18 @@ VertexOutput IntroVS(float4 position : POSITION0, float2 texCoord : TEXCOORD0)
     return output;
 }
 
-float4 IntroPS(VertexOutput input) : COLOR0
+float4 PlainPS(VertexOutput input) : COLOR0
 {
-    float4 color = tex2D(TexSampler, input.TexCoord);
-    return lerp(backgroundColor, color, color.a * alpha);
+    float4 color = tex2D(TextureSampler, input.TexCoord);
+    color.a *= alpha;
+    return color;
 }
 
-technique Intro
+technique Plain
 {
     pass Pass0
     {
-        VertexShader = compile vs_2_0 IntroVS();
-        PixelShader = compile ps_2_0 IntroPS();
+        VertexShader = compile vs_2_0 PlainVS();
+        PixelShader = compile ps_2_0 PlainPS();
     }
 }

@@ -123,31 +123,12 @@ namespace BrariRa.ContentTools
             return result;
         }
 
+        // A project without categories gets XACT's usual ones.
         private static void Validate(XactProjectContent project)
         {
             if (project.Categories.Count == 0)
             {
                 project.Categories.AddRange(new[] { "Global", "Default", "Music" });
-            }
-
-            var names = new HashSet<string>(StringComparer.Ordinal);
-            foreach (XactCueContent cue in project.Cues)
-            {
-                string problem = string.IsNullOrEmpty(cue.Name) ? "a cue has no name"
-                    : !names.Add(cue.Name) ? "cue '" + cue.Name + "' is listed twice"
-                    : !project.Categories.Contains(cue.Category) ? "cue '" + cue.Name + "' has an unknown category"
-                    : cue.DurationMs <= 0 ? "cue '" + cue.Name + "' needs a positive Duration"
-                    : cue.LoopCount < 0 || cue.LoopCount > 255 ? "cue '" + cue.Name + "' has a Loop Count outside 0-255"
-                    : null;
-                if (problem != null)
-                {
-                    throw new InvalidContentException("Audio project: " + problem + ".", project.Identity);
-                }
-            }
-
-            if (project.SampleRate < 1000 || project.SampleRate > 96000)
-            {
-                throw new InvalidContentException("Audio project: Sample Rate must be 1000-96000.", project.Identity);
             }
         }
     }

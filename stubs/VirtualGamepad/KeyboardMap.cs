@@ -124,16 +124,6 @@ namespace BrariRa.VirtualGamepad
             installed = true;
         }
 
-        /// <summary>Forgets the watch after SDL_Quit removed it.</summary>
-        public static void Forget()
-        {
-            installed = false;
-            lock (StickKeys)
-            {
-                Array.Clear(StickKeys);
-            }
-        }
-
         /// <summary>Runs on the thread pumping SDL events (the game loop). Only stores state:
         /// SDL reads it in the joystick update that follows in the same pump.</summary>
         [UnmanagedCallersOnly(CallConvs = new[] { typeof(CallConvCdecl) })]

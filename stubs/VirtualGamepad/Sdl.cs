@@ -20,8 +20,6 @@ namespace BrariRa.VirtualGamepad
             (delegate* unmanaged[Cdecl]<byte*, byte*, int>)Export("SDL_SetHint");
         public static readonly delegate* unmanaged[Cdecl]<uint, int> InitSubSystem =
             (delegate* unmanaged[Cdecl]<uint, int>)Export("SDL_InitSubSystem");
-        public static readonly delegate* unmanaged[Cdecl]<uint, uint> WasInit =
-            (delegate* unmanaged[Cdecl]<uint, uint>)Export("SDL_WasInit");
         public static readonly delegate* unmanaged[Cdecl]<IntPtr> GetErrorPtr =
             (delegate* unmanaged[Cdecl]<IntPtr>)Export("SDL_GetError");
         public static readonly delegate* unmanaged[Cdecl]<VirtualJoystickDesc*, int> JoystickAttachVirtualEx =

@@ -54,7 +54,6 @@ namespace BrariRa.VirtualGamepad
         private static readonly short[,] Axes = new short[MaxPads, AxisCount];
         private static int count;
         private static bool initialized;
-        private static bool keyboard;
 
         /// <summary>Number of attached virtual pads.</summary>
         public static int Count
@@ -69,8 +68,7 @@ namespace BrariRa.VirtualGamepad
         }
 
         /// <summary>Attaches virtual pads until <paramref name="padCount"/> are attached; works before
-        /// or after MonoGame initialized SDL. Disposing a Game quits SDL and drops the pads, so call
-        /// it again before the next Game in the same process. Returns the number attached.</summary>
+        /// or after MonoGame initialized SDL. Returns the number attached.</summary>
         public static int Attach(int padCount)
         {
             if (padCount < 0 || padCount > MaxPads)
@@ -155,56 +153,13 @@ namespace BrariRa.VirtualGamepad
             Flush();
         }
 
-        /// <summary>Sets the left stick, XNA convention: -1..1, Y up is positive.</summary>
-        public static void SetLeftStick(int pad, float x, float y)
-        {
-            SetAxis(pad, AxisLeftX, StickValue(x));
-            SetAxis(pad, AxisLeftY, StickValue(-y));
-            Flush();
-        }
-
-        /// <summary>Sets the right stick (camera), XNA convention: -1..1, Y up is positive.</summary>
-        public static void SetRightStick(int pad, float x, float y)
-        {
-            SetAxis(pad, AxisRightX, StickValue(x));
-            SetAxis(pad, AxisRightY, StickValue(-y));
-            Flush();
-        }
-
-        /// <summary>Sets the left trigger, 0..1.</summary>
-        public static void SetLeftTrigger(int pad, float value)
-        {
-            SetAxis(pad, AxisLeftTrigger, TriggerValue(value));
-            Flush();
-        }
-
-        /// <summary>Sets the right trigger, 0..1.</summary>
-        public static void SetRightTrigger(int pad, float value)
-        {
-            SetAxis(pad, AxisRightTrigger, TriggerValue(value));
-            Flush();
-        }
-
-        /// <summary>Releases every button, centres the sticks and lets go of the triggers.</summary>
-        public static void ReleaseAll(int pad)
-        {
-            lock (Sync)
-            {
-                Check(pad);
-                Reset(pad);
-            }
-
-            Flush();
-        }
-
-        /// <summary>Maps the keyboard onto pads 1 and 2 (see <see cref="KeyboardMap"/>); it stays
-        /// mapped when <see cref="Attach"/> brings the pads back after an SDL_Quit.</summary>
+        /// <summary>Maps the keyboard onto pads 1 and 2 (see <see cref="KeyboardMap"/>).</summary>
         public static void InstallKeyboard()
         {
             lock (InitSync)
             {
-                keyboard = true;
                 EnsureSdl();
+                KeyboardMap.Install();
             }
         }
 
@@ -221,7 +176,7 @@ namespace BrariRa.VirtualGamepad
         }
 
         /// <summary>Sets an axis without touching SDL; SDL reads it at its next joystick update.</summary>
-        internal static void StoreAxis(int pad, int axis, short value)
+        private static void StoreAxis(int pad, int axis, short value)
         {
             lock (Sync)
             {
@@ -254,15 +209,6 @@ namespace BrariRa.VirtualGamepad
         {
             value = Math.Clamp(value, 0f, 1f);
             return (short)Math.Round(-32768f + value * 65535f);
-        }
-
-        private static void SetAxis(int pad, int axis, short value)
-        {
-            lock (Sync)
-            {
-                Check(pad);
-                Axes[pad, axis] = value;
-            }
         }
 
         /// <summary>Called by SDL (joystick lock held) when it polls the virtual pad: copies our state in.</summary>
@@ -307,22 +253,9 @@ namespace BrariRa.VirtualGamepad
         {
             unsafe
             {
-                if (initialized && Sdl.WasInit(Sdl.InitJoystick) == 0)
-                {
-                    // A Game was disposed (SDL_Quit): its pads and event watch are gone.
-                    lock (Sync)
-                    {
-                        Array.Clear(Joysticks);
-                        count = 0;
-                    }
-
-                    initialized = false;
-                    KeyboardMap.Forget();
-                }
-
                 if (!initialized)
                 {
-                    // Pads must work without window focus (tests, Xvfb); MonoGame sets this too, later.
+                    // Pads must work without window focus (tests, Xvfb).
                     Sdl.SetHint("SDL_JOYSTICK_ALLOW_BACKGROUND_EVENTS", "1");
 
                     // Ref-counted: MonoGame's own SDL_Init afterwards still works.
@@ -333,11 +266,6 @@ namespace BrariRa.VirtualGamepad
 
                     initialized = true;
                 }
-            }
-
-            if (keyboard)
-            {
-                KeyboardMap.Install();
             }
         }
 

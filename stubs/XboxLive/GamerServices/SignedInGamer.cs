@@ -1,6 +1,6 @@
 // Stand-in for XNA's Microsoft.Xna.Framework.GamerServices.SignedInGamer: in-process, no Xbox Live.
 //
-// Nobody is signed in until a test (or the game's stand-in setup) signs a profile in.
+// Nobody is signed in until a test signs a profile in.
 // Signed-in gamers are on Live with every privilege, and every other signed-in gamer is a friend.
 //
 // Stand-in-only calls for tests:

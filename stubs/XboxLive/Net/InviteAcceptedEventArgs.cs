@@ -10,12 +10,10 @@ namespace Microsoft.Xna.Framework.Net
     public class InviteAcceptedEventArgs : EventArgs
     {
         private readonly SignedInGamer gamer;
-        private readonly bool isCurrentSession;
 
-        public InviteAcceptedEventArgs(SignedInGamer gamer, bool isCurrentSession)
+        public InviteAcceptedEventArgs(SignedInGamer gamer)
         {
             this.gamer = gamer;
-            this.isCurrentSession = isCurrentSession;
         }
 
         /// <summary>
@@ -26,12 +24,5 @@ namespace Microsoft.Xna.Framework.Net
             get { return gamer; }
         }
 
-        /// <summary>
-        /// True when this machine is already in the session of the invite.
-        /// </summary>
-        public bool IsCurrentSession
-        {
-            get { return isCurrentSession; }
-        }
     }
 }

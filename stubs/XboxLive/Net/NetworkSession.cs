@@ -276,11 +276,10 @@ namespace Microsoft.Xna.Framework.Net
                     continue;
 
                 acceptedInvite = shared;
-                bool isCurrentSession = shared.Members.Exists(m => m.Gamer.IsOnThisMachine);
 
                 EventHandler<InviteAcceptedEventArgs> handler = InviteAccepted;
                 if (handler != null)
-                    handler(null, new InviteAcceptedEventArgs(gamer, isCurrentSession));
+                    handler(null, new InviteAcceptedEventArgs(gamer));
             }
         }
 

@@ -9,12 +9,7 @@ namespace Microsoft.Xna.Framework.Net
     public class PacketReader : BinaryReader
     {
         public PacketReader()
-            : this(0)
-        {
-        }
-
-        public PacketReader(int capacity)
-            : base(new MemoryStream(capacity))
+            : base(new MemoryStream())
         {
         }
 
@@ -32,7 +27,6 @@ namespace Microsoft.Xna.Framework.Net
         public int Position
         {
             get { return (int)BaseStream.Position; }
-            set { BaseStream.Position = value; }
         }
 
         /// <summary>

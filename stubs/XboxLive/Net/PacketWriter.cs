@@ -9,30 +9,8 @@ namespace Microsoft.Xna.Framework.Net
     public class PacketWriter : BinaryWriter
     {
         public PacketWriter()
-            : this(0)
+            : base(new MemoryStream())
         {
-        }
-
-        public PacketWriter(int capacity)
-            : base(new MemoryStream(capacity))
-        {
-        }
-
-        /// <summary>
-        /// The number of bytes written so far.
-        /// </summary>
-        public int Length
-        {
-            get { return (int)BaseStream.Length; }
-        }
-
-        /// <summary>
-        /// The write position.
-        /// </summary>
-        public int Position
-        {
-            get { return (int)BaseStream.Position; }
-            set { BaseStream.Position = value; }
         }
 
         /// <summary>

@@ -166,6 +166,15 @@ namespace BrariRa.Go.Tests
         }
 
         /// <summary>
+        /// Moves down the given number of items and presses A.
+        /// </summary>
+        public void Select(int pad, int index)
+        {
+            Move(pad, PadButton.DPadDown, index);
+            Press(pad, PadButton.A);
+        }
+
+        /// <summary>
         /// Back to a fresh main menu, nobody signed in, no sessions, and trial mode as asked.
         /// </summary>
         public void Reset(bool trial = true)
@@ -188,15 +197,7 @@ namespace BrariRa.Go.Tests
         /// </summary>
         public static T Field<T>(object target, string name)
         {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                {
-                    return (T)field.GetValue(target);
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
         }
     }
 

@@ -18,12 +18,6 @@ namespace BrariRa.Go.Tests
             this.game = game;
         }
 
-        private void Select(int index)
-        {
-            game.Move(Pad, PadButton.DPadDown, index);
-            game.Press(Pad, PadButton.A);
-        }
-
         // What the Guide's message boxes print while the menu item is chosen.
         private string Printed(Action action)
         {
@@ -45,7 +39,7 @@ namespace BrariRa.Go.Tests
         public void CreditsLeaveOnB()
         {
             game.Reset();
-            Select(4);
+            game.Select(Pad, 4);
             Assert.NotNull(game.State<CreditsState>());
 
             game.Press(Pad, PadButton.B);
@@ -62,11 +56,11 @@ namespace BrariRa.Go.Tests
             Assert.False(items[1].Enabled);
             Assert.False(items[2].Enabled);
 
-            Assert.Contains("You must unlock the full game", Printed(() => Select(1)));   // Xbox Live Game Lobby
-            Assert.Contains("You must unlock the full game", Printed(() => Select(1)));   // Invite Friend
+            Assert.Contains("You must unlock the full game", Printed(() => game.Select(Pad, 1)));   // Xbox Live Game Lobby
+            Assert.Contains("You must unlock the full game", Printed(() => game.Select(Pad, 1)));   // Invite Friend
             Assert.Same(menu, game.State<MainMenuState>());
 
-            Assert.Contains("must be signed into Xbox Live to purcahse", Printed(() => Select(3)));   // Purchase Full Game
+            Assert.Contains("must be signed into Xbox Live to purcahse", Printed(() => game.Select(Pad, 3)));   // Purchase Full Game
             game.Run(g => SignedInGamer.SignIn("Player One", PlayerIndex.One));
             Assert.Contains("Marketplace", Printed(() => game.Press(Pad, PadButton.A)));
             game.Frames(2);

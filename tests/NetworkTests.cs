@@ -30,12 +30,6 @@ namespace BrariRa.Go.Tests
             });
         }
 
-        private void SelectMainMenuItem(int index)
-        {
-            game.Move(Pad, PadButton.DPadDown, index);
-            game.Press(Pad, PadButton.A);
-        }
-
         // The remote picks a choice and confirms it once the game has confirmed its own.
         private void RemoteChooses(RemoteMachine remote, int moves)
         {
@@ -53,8 +47,7 @@ namespace BrariRa.Go.Tests
         // Both pick 9 x 9, the game Black and the remote White, and the intro is skipped.
         private SeriouslyPlayingState AgreeAndPlay(RemoteMachine remote)
         {
-            game.Move(Pad, PadButton.DPadDown, 2);
-            game.Press(Pad, PadButton.A);
+            game.Select(Pad, 2);
             RemoteChooses(remote, 2);
             game.Until(g => g.State is NetworkColorSelectState);
 
@@ -68,7 +61,7 @@ namespace BrariRa.Go.Tests
         private RemoteMachine InviteFriendAndJoin()
         {
             RemoteMachine remote = SignIn();
-            SelectMainMenuItem(2);
+            game.Select(Pad, 2);
             Assert.NotNull(game.State<FriendInviteState>());
 
             game.Run(g => remote.Session = NetworkSession.JoinInvited(new[] { remote.Gamer }));
@@ -80,7 +73,7 @@ namespace BrariRa.Go.Tests
         public void LobbyMatchLeadsToANetworkedGame()
         {
             RemoteMachine remote = SignIn();
-            SelectMainMenuItem(1);
+            game.Select(Pad, 1);
             Assert.NotNull(game.State<XblSelectionState>());
             game.Press(Pad, PadButton.A);
             Assert.NotNull(game.State<MatchmakingLobbyState>());
@@ -98,7 +91,7 @@ namespace BrariRa.Go.Tests
             Assert.Equal("Remote Player", game.Run(g => Matchmaker.Instance.GetPeers()[0].Gamertag));
 
             // The remote invites; the Guide's message box accepts; the superpeer makes the match and the remote joins it.
-            game.Run(g => remote.Send(remote.Opponent, w => w.Write((byte)3)));
+            game.Run(g => remote.Send(remote.Session.RemoteGamers[0], w => w.Write((byte)3)));
             game.Until(g =>
             {
                 remote.Update();
@@ -138,7 +131,7 @@ namespace BrariRa.Go.Tests
         {
             RemoteMachine remote = InviteFriendAndJoin();
 
-            Assert.Equal("Player One", game.Run(g => remote.Opponent.Gamertag));
+            Assert.Equal("Player One", game.Run(g => remote.Session.RemoteGamers[0].Gamertag));
             Assert.Equal(StoneColor.White, game.Run(g => GameFixture.Field<Player>(g.State, "remotePlayer").StoneColor));
         }
 
@@ -182,8 +175,7 @@ namespace BrariRa.Go.Tests
             Assert.NotNull(game.State<NetworkBoardSizeSelectorState>());
 
             game.Press(Pad, PadButton.B);
-            game.Move(Pad, PadButton.DPadDown);
-            game.Press(Pad, PadButton.A);
+            game.Select(Pad, 1);
             game.Run(g => remote.SendAction(ActionType.NetAcknoledge));
             game.Until(g => g.State is NetworkColorSelectState);
 
@@ -194,8 +186,7 @@ namespace BrariRa.Go.Tests
             Assert.NotNull(game.State<NetworkColorSelectState>());
 
             game.Press(Pad, PadButton.B);
-            game.Move(Pad, PadButton.DPadDown);
-            game.Press(Pad, PadButton.A);
+            game.Select(Pad, 1);
             game.Run(g => remote.SendAction(ActionType.NetAcknoledge));
             game.Until(g => g.State is SeriouslyPlayingState);
 

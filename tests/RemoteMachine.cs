@@ -24,24 +24,6 @@ namespace BrariRa.Go.Tests
         }
 
         /// <summary>
-        /// The game's gamer as this machine sees it.
-        /// </summary>
-        public NetworkGamer Opponent
-        {
-            get
-            {
-                foreach (NetworkGamer gamer in Session.AllGamers)
-                {
-                    if (!gamer.IsLocal)
-                    {
-                        return gamer;
-                    }
-                }
-                return null;
-            }
-        }
-
-        /// <summary>
         /// Updates the session and keeps the packets the game sent.
         /// </summary>
         public void Update()
@@ -78,14 +60,14 @@ namespace BrariRa.Go.Tests
         /// <summary>
         /// Sends an action in GoNetwork's format: type, letter, number, whether White acts.
         /// </summary>
-        public void SendAction(ActionType type, int letter = 1, int number = 1, bool white = true)
+        public void SendAction(ActionType type, int letter = 1, int number = 1)
         {
             Send(null, w =>
             {
                 w.Write((int)type);
                 w.Write(letter);
                 w.Write(number);
-                w.Write(white);
+                w.Write(true);
             });
         }
 

@@ -24,8 +24,7 @@ namespace BrariRa.Go.Tests
         public void TutorialWalksFromBriefingThroughItsProblemToTheNextLesson()
         {
             game.Reset();
-            game.Move(Pad, PadButton.DPadDown, 3);
-            game.Press(Pad, PadButton.A);
+            game.Select(Pad, 3);
             TutorialMenuState menu = game.State<TutorialMenuState>();
             Assert.True(menu != null, game.Run(g => g.State.GetType().Name));
             Assert.Equal(4, GameFixture.Field<Tutorial[]>(menu, "tutorials").Length);

@@ -1,6 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content.Pipeline;
 
@@ -136,7 +136,7 @@ namespace BrariRa.Go
                 while (Peek() == '[')
                 {
                     position++;
-                    System.Text.StringBuilder value = new System.Text.StringBuilder();
+                    StringBuilder value = new StringBuilder();
                     while (text[position] != ']')
                     {
                         if (text[position] == '\\')

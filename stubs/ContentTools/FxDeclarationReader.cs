@@ -51,13 +51,13 @@ namespace BrariRa.ContentTools
         }
 
         /// <summary>Global parameters in declaration order.</summary>
-        public List<FxParameter> Parameters { get; private set; }
+        public List<FxParameter> Parameters { get; }
 
         /// <summary>Name of the first technique (or "Technique1").</summary>
-        public string TechniqueName { get; private set; }
+        public string TechniqueName { get; }
 
         /// <summary>Name of the first pass (or "Pass1").</summary>
-        public string PassName { get; private set; }
+        public string PassName { get; }
 
         /// <summary>
         /// Yields the statements at file scope that end with ';'; blocks without an '='

@@ -24,13 +24,13 @@ namespace BrariRa.ContentTools
         private const string Signature = "MGFX";
 
         /// <summary>Returns the MGFX bytes (what CompiledEffectContent carries).</summary>
-        public static byte[] Build(IList<FxParameter> parameters, string techniqueName, string passName)
+        public static byte[] Build(List<FxParameter> parameters, string techniqueName, string passName)
         {
             var vsMatrices = new List<int>();
-            int world = IndexOf(parameters, "World");
-            int view = IndexOf(parameters, "View");
-            int projection = IndexOf(parameters, "Projection");
-            int lightMatrix = IndexOf(parameters, "WorldLightViewProjection");
+            int world = parameters.FindIndex(p => IsMatrix4(p, "World"));
+            int view = parameters.FindIndex(p => IsMatrix4(p, "View"));
+            int projection = parameters.FindIndex(p => IsMatrix4(p, "Projection"));
+            int lightMatrix = parameters.FindIndex(p => IsMatrix4(p, "WorldLightViewProjection"));
             if (world >= 0 && view >= 0 && projection >= 0)
             {
                 vsMatrices.AddRange(new[] { world, view, projection });
@@ -40,8 +40,9 @@ namespace BrariRa.ContentTools
                 vsMatrices.Add(lightMatrix);
             }
 
-            int texture = parameters.IndexOf(FirstTexture(parameters));
-            int alpha = parameters.IndexOf(FindAlpha(parameters));
+            int texture = parameters.FindIndex(p => p.IsTexture);
+            int alpha = parameters.FindIndex(
+                p => p.Name == "alpha" && p.Class == EffectParameterClass.Scalar && p.Type == EffectParameterType.Single);
 
             byte[] body;
             using (var stream = new MemoryStream())
@@ -102,44 +103,9 @@ namespace BrariRa.ContentTools
             }
         }
 
-        private static int IndexOf(IList<FxParameter> parameters, string name)
+        private static bool IsMatrix4(FxParameter p, string name)
         {
-            for (int i = 0; i < parameters.Count; i++)
-            {
-                FxParameter p = parameters[i];
-                if (p.Name == name && p.Class == EffectParameterClass.Matrix && p.Rows == 4 && p.Columns == 4)
-                {
-                    return i;
-                }
-            }
-
-            return -1;
-        }
-
-        private static FxParameter FirstTexture(IList<FxParameter> parameters)
-        {
-            foreach (FxParameter p in parameters)
-            {
-                if (p.IsTexture)
-                {
-                    return p;
-                }
-            }
-
-            return null;
-        }
-
-        private static FxParameter FindAlpha(IList<FxParameter> parameters)
-        {
-            foreach (FxParameter p in parameters)
-            {
-                if (p.Name == "alpha" && p.Class == EffectParameterClass.Scalar && p.Type == EffectParameterType.Single)
-                {
-                    return p;
-                }
-            }
-
-            return null;
+            return p.Name == name && p.Class == EffectParameterClass.Matrix && p.Rows == 4 && p.Columns == 4;
         }
 
         private static void WriteConstantBuffer(BinaryWriter w, string name, List<int> parameterIndexes, int bytesEach)
@@ -263,7 +229,7 @@ namespace BrariRa.ContentTools
             w.Write((byte)p.Class);
             w.Write((byte)p.Type);
             w.Write(p.Name);
-            w.Write(p.Semantic ?? string.Empty);
+            w.Write(p.Semantic);
             w.Write(0);                // annotations
             w.Write((byte)p.Rows);
             w.Write((byte)p.Columns);

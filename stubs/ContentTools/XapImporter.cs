@@ -1,6 +1,5 @@
 // Stand-in for the XACT project reader of the XACT builder (Windows-only): reads a minimal
 // XACT-project-like .xap text of "Key = Value;" lines and "Block { ... }" blocks.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -74,7 +73,7 @@ namespace BrariRa.ContentTools
                 }
             }
 
-            Validate(project);
+            AddDefaultCategories(project);
             return project;
         }
 
@@ -124,7 +123,7 @@ namespace BrariRa.ContentTools
         }
 
         // A project without categories gets XACT's usual ones.
-        private static void Validate(XactProjectContent project)
+        private static void AddDefaultCategories(XactProjectContent project)
         {
             if (project.Categories.Count == 0)
             {

@@ -53,7 +53,7 @@ namespace BrariRa.ContentTools
 
                 w.Write(EntryNamesFlag);        // in-memory bank with entry names
                 w.Write(count);
-                WriteFixed(w, bankName, NameSize);
+                WriteFixed(w, bankName);
                 w.Write(EntrySize);
                 w.Write(NameSize);
                 w.Write(Alignment);
@@ -73,10 +73,9 @@ namespace BrariRa.ContentTools
 
                 for (int i = 0; i < count; i++)
                 {
-                    WriteFixed(w, names[i], NameSize);
+                    WriteFixed(w, names[i]);
                 }
 
-                Pad(w, dataOffset);
                 for (int i = 0; i < count; i++)
                 {
                     Pad(w, dataOffset + offsets[i]);
@@ -98,10 +97,10 @@ namespace BrariRa.ContentTools
             w.Write(length);
         }
 
-        private static void WriteFixed(BinaryWriter w, string text, int size)
+        private static void WriteFixed(BinaryWriter w, string text)
         {
-            var bytes = new byte[size];
-            Encoding.ASCII.GetBytes(text, 0, System.Math.Min(text.Length, size - 1), bytes, 0);
+            var bytes = new byte[NameSize];
+            Encoding.ASCII.GetBytes(text, 0, System.Math.Min(text.Length, NameSize - 1), bytes, 0);
             w.Write(bytes);
         }
 

@@ -52,60 +52,41 @@ namespace BrariRa.VirtualGamepad
 
         private readonly struct Binding
         {
-            public readonly int Scancode;
-            public readonly int Pad;
+            public readonly int Pad1Key;
+            public readonly int Pad2Key;
             public readonly Target Target;
             public readonly PadButton Button;
 
-            public Binding(int scancode, int pad, Target target, PadButton button = PadButton.A)
+            public Binding(int pad1Key, int pad2Key, Target target, PadButton button = PadButton.A)
             {
-                Scancode = scancode;
-                Pad = pad;
+                Pad1Key = pad1Key;
+                Pad2Key = pad2Key;
                 Target = target;
                 Button = button;
             }
         }
 
-        // SDL_Scancode values.
+        // SDL_Scancode values for pad 1, then pad 2.
         private static readonly Binding[] Bindings =
         {
-            new Binding(29, 0, Target.Button, PadButton.A),             // Z
-            new Binding(27, 0, Target.Button, PadButton.B),             // X
-            new Binding(4, 0, Target.Button, PadButton.X),              // A
-            new Binding(22, 0, Target.Button, PadButton.Y),             // S
-            new Binding(6, 0, Target.Button, PadButton.Back),           // C
-            new Binding(25, 0, Target.Button, PadButton.Start),         // V
-            new Binding(20, 0, Target.Button, PadButton.LeftShoulder),  // Q
-            new Binding(26, 0, Target.Button, PadButton.RightShoulder), // W
-            new Binding(30, 0, Target.LeftTrigger),                     // 1
-            new Binding(31, 0, Target.RightTrigger),                    // 2
-            new Binding(82, 0, Target.Button, PadButton.DPadUp),        // Up
-            new Binding(81, 0, Target.Button, PadButton.DPadDown),      // Down
-            new Binding(80, 0, Target.Button, PadButton.DPadLeft),      // Left
-            new Binding(79, 0, Target.Button, PadButton.DPadRight),     // Right
-            new Binding(21, 0, Target.StickUp),                         // R
-            new Binding(9, 0, Target.StickDown),                        // F
-            new Binding(7, 0, Target.StickLeft),                        // D
-            new Binding(10, 0, Target.StickRight),                      // G
-
-            new Binding(17, 1, Target.Button, PadButton.A),             // N
-            new Binding(16, 1, Target.Button, PadButton.B),             // M
-            new Binding(11, 1, Target.Button, PadButton.X),             // H
-            new Binding(28, 1, Target.Button, PadButton.Y),             // Y
-            new Binding(54, 1, Target.Button, PadButton.Back),          // ,
-            new Binding(55, 1, Target.Button, PadButton.Start),         // .
-            new Binding(24, 1, Target.Button, PadButton.LeftShoulder),  // U
-            new Binding(18, 1, Target.Button, PadButton.RightShoulder), // O
-            new Binding(37, 1, Target.LeftTrigger),                     // 8
-            new Binding(38, 1, Target.RightTrigger),                    // 9
-            new Binding(12, 1, Target.Button, PadButton.DPadUp),        // I
-            new Binding(14, 1, Target.Button, PadButton.DPadDown),      // K
-            new Binding(13, 1, Target.Button, PadButton.DPadLeft),      // J
-            new Binding(15, 1, Target.Button, PadButton.DPadRight),     // L
-            new Binding(47, 1, Target.StickUp),                         // [
-            new Binding(56, 1, Target.StickDown),                       // /
-            new Binding(51, 1, Target.StickLeft),                       // ;
-            new Binding(52, 1, Target.StickRight),                      // '
+            new Binding(29, 17, Target.Button, PadButton.A),             // Z, N
+            new Binding(27, 16, Target.Button, PadButton.B),             // X, M
+            new Binding(4, 11, Target.Button, PadButton.X),              // A, H
+            new Binding(22, 28, Target.Button, PadButton.Y),             // S, Y
+            new Binding(6, 54, Target.Button, PadButton.Back),           // C, ,
+            new Binding(25, 55, Target.Button, PadButton.Start),         // V, .
+            new Binding(20, 24, Target.Button, PadButton.LeftShoulder),  // Q, U
+            new Binding(26, 18, Target.Button, PadButton.RightShoulder), // W, O
+            new Binding(30, 37, Target.LeftTrigger),                     // 1, 8
+            new Binding(31, 38, Target.RightTrigger),                    // 2, 9
+            new Binding(82, 12, Target.Button, PadButton.DPadUp),        // Up, I
+            new Binding(81, 14, Target.Button, PadButton.DPadDown),      // Down, K
+            new Binding(80, 13, Target.Button, PadButton.DPadLeft),      // Left, J
+            new Binding(79, 15, Target.Button, PadButton.DPadRight),     // Right, L
+            new Binding(21, 47, Target.StickUp),                         // R, [
+            new Binding(9, 56, Target.StickDown),                        // F, /
+            new Binding(7, 51, Target.StickLeft),                        // D, ;
+            new Binding(10, 52, Target.StickRight),                      // G, '
         };
 
         // Held right-stick direction keys per pad: up, down, left, right.
@@ -139,33 +120,38 @@ namespace BrariRa.VirtualGamepad
             int scancode = Marshal.ReadInt32(sdlEvent, 16);
             foreach (Binding binding in Bindings)
             {
-                if (binding.Scancode == scancode)
+                if (binding.Pad1Key == scancode)
                 {
-                    Apply(binding, down);
+                    Apply(binding, 0, down);
+                }
+
+                if (binding.Pad2Key == scancode)
+                {
+                    Apply(binding, 1, down);
                 }
             }
 
             return 1;
         }
 
-        private static void Apply(Binding binding, bool down)
+        private static void Apply(Binding binding, int pad, bool down)
         {
             switch (binding.Target)
             {
                 case Target.Button:
-                    VirtualPads.StoreButton(binding.Pad, (int)binding.Button, down);
+                    VirtualPads.StoreButton(pad, (int)binding.Button, down);
                     break;
                 case Target.LeftTrigger:
                 case Target.RightTrigger:
-                    VirtualPads.StoreTrigger(binding.Pad, binding.Target == Target.RightTrigger, down);
+                    VirtualPads.StoreTrigger(pad, binding.Target == Target.RightTrigger, down);
                     break;
                 default:
                     lock (StickKeys)
                     {
-                        StickKeys[binding.Pad, binding.Target - Target.StickUp] = down;
-                        float x = (StickKeys[binding.Pad, 3] ? 1f : 0f) - (StickKeys[binding.Pad, 2] ? 1f : 0f);
-                        float y = (StickKeys[binding.Pad, 0] ? 1f : 0f) - (StickKeys[binding.Pad, 1] ? 1f : 0f);
-                        VirtualPads.StoreRightStick(binding.Pad, x, y);
+                        StickKeys[pad, binding.Target - Target.StickUp] = down;
+                        float x = (StickKeys[pad, 3] ? 1f : 0f) - (StickKeys[pad, 2] ? 1f : 0f);
+                        float y = (StickKeys[pad, 0] ? 1f : 0f) - (StickKeys[pad, 1] ? 1f : 0f);
+                        VirtualPads.StoreRightStick(pad, x, y);
                     }
 
                     break;

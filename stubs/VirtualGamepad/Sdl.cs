@@ -14,13 +14,13 @@ namespace BrariRa.VirtualGamepad
         public const uint InitGameController = 0x00002000;
         public const int JoystickTypeGameController = 1;
 
-        public static readonly IntPtr Library = Load();
+        private static readonly IntPtr Library = Load();
 
-        public static readonly delegate* unmanaged[Cdecl]<byte*, byte*, int> SetHintPtr =
+        private static readonly delegate* unmanaged[Cdecl]<byte*, byte*, int> SetHintPtr =
             (delegate* unmanaged[Cdecl]<byte*, byte*, int>)Export("SDL_SetHint");
         public static readonly delegate* unmanaged[Cdecl]<uint, int> InitSubSystem =
             (delegate* unmanaged[Cdecl]<uint, int>)Export("SDL_InitSubSystem");
-        public static readonly delegate* unmanaged[Cdecl]<IntPtr> GetErrorPtr =
+        private static readonly delegate* unmanaged[Cdecl]<IntPtr> GetErrorPtr =
             (delegate* unmanaged[Cdecl]<IntPtr>)Export("SDL_GetError");
         public static readonly delegate* unmanaged[Cdecl]<VirtualJoystickDesc*, int> JoystickAttachVirtualEx =
             (delegate* unmanaged[Cdecl]<VirtualJoystickDesc*, int>)Export("SDL_JoystickAttachVirtualEx");

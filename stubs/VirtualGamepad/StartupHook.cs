@@ -2,7 +2,7 @@
 // game without the game referencing this assembly.
 //
 //   DOTNET_STARTUP_HOOKS=/path/to/VirtualGamepad.dll  loads it before the game's Main.
-//   BRARIRA_VIRTUAL_PADS=N                            pads to attach, 0 to 4 (default 1; 0 = off).
+//   BRARIRA_VIRTUAL_PADS=N                            pads to attach (default 1; 0 = off, above 4 = 4).
 
 using System;
 using BrariRa.VirtualGamepad;

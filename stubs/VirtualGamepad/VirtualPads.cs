@@ -35,9 +35,8 @@ namespace BrariRa.VirtualGamepad
         /// <summary>Most pads that can be attached, as on the Xbox 360.</summary>
         public const int MaxPads = 4;
 
-        // Axis order of SDL's automatic mapping for virtual controllers (SDL_GameControllerAxis).
-        private const int AxisLeftX = 0;
-        private const int AxisLeftY = 1;
+        // Axis order of SDL's automatic mapping for virtual controllers (SDL_GameControllerAxis);
+        // axes 0 and 1 are the left stick, which is never driven.
         private const int AxisRightX = 2;
         private const int AxisRightY = 3;
         private const int AxisLeftTrigger = 4;
@@ -56,7 +55,7 @@ namespace BrariRa.VirtualGamepad
         private static bool initialized;
 
         /// <summary>Number of attached virtual pads.</summary>
-        public static int Count
+        private static int Count
         {
             get
             {
@@ -68,8 +67,8 @@ namespace BrariRa.VirtualGamepad
         }
 
         /// <summary>Attaches virtual pads until <paramref name="padCount"/> are attached; works before
-        /// or after MonoGame initialized SDL. Returns the number attached.</summary>
-        public static int Attach(int padCount)
+        /// or after MonoGame initialized SDL.</summary>
+        public static void Attach(int padCount)
         {
             if (padCount < 0 || padCount > MaxPads)
             {
@@ -119,8 +118,6 @@ namespace BrariRa.VirtualGamepad
                         count++;
                     }
                 }
-
-                return Count;
             }
         }
 
@@ -137,7 +134,7 @@ namespace BrariRa.VirtualGamepad
         }
 
         /// <summary>Sets a button or d-pad direction.</summary>
-        public static void SetButton(int pad, PadButton button, bool pressed)
+        private static void SetButton(int pad, PadButton button, bool pressed)
         {
             if ((int)button < 0 || (int)button >= ButtonCount)
             {
@@ -269,18 +266,10 @@ namespace BrariRa.VirtualGamepad
             }
         }
 
+        /// <summary>Readies a slot about to be attached. It is still all zero (count only grows
+        /// and every write needs pad &lt; count), so only the triggers need their released value.</summary>
         private static void Reset(int pad)
         {
-            for (int i = 0; i < ButtonCount; i++)
-            {
-                Buttons[pad, i] = 0;
-            }
-
-            for (int i = 0; i < AxisCount; i++)
-            {
-                Axes[pad, i] = 0;
-            }
-
             Axes[pad, AxisLeftTrigger] = short.MinValue;
             Axes[pad, AxisRightTrigger] = short.MinValue;
         }

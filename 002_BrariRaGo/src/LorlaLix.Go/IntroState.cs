@@ -92,8 +92,7 @@ namespace BrariRa.Go
                 new Vector3(0, 0, 1),
                 new Vector2(1, 1));
 
-            vertexDeclaration = new VertexDeclaration(
-                VertexPositionNormalTexture.VertexDeclaration.GetVertexElements());
+            vertexDeclaration = VertexPositionNormalTexture.VertexDeclaration;
 
             vertexBuffer = new VertexBuffer(GraphicsDevice,
                 vertexDeclaration, vertices.Length,
@@ -189,7 +188,6 @@ namespace BrariRa.Go
                     0, 0, 4, 0, 2);
             }
             
-
             SpriteBatch.Begin();
             {
                 Vector2 copyrightSize = copyrightFont.MeasureString(COPYRIGHT_TEXT);

@@ -23,7 +23,6 @@ namespace Microsoft.Xna.Framework.GamerServices
     public static class Guide
     {
         private static bool simulateTrialMode = true;
-        private static bool isVisible;
         private static int? messageBoxAnswer;
         private static MessageBoxResult shownMessageBox;
 
@@ -49,7 +48,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static bool IsVisible
         {
-            get { return isVisible; }
+            get { return shownMessageBox != null; }
         }
 
         /// <summary>
@@ -92,7 +91,6 @@ namespace Microsoft.Xna.Framework.GamerServices
             Console.WriteLine("[Guide]   Buttons: [{0}], focus {1}", string.Join("] [", buttonList), focusButton);
 
             shownMessageBox = new MessageBoxResult(focusButton, callback, state);
-            isVisible = true;
             return shownMessageBox;
         }
 
@@ -105,7 +103,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             if (box == null)
                 throw new ArgumentException("Not the result of BeginShowMessageBox.", "result");
 
-            if (!box.IsCompleted && box == shownMessageBox)
+            if (box == shownMessageBox)
                 AnswerMessageBox();
             return box.Result;
         }
@@ -167,7 +165,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         internal static void Reset()
         {
             simulateTrialMode = true;
-            isVisible = false;
             messageBoxAnswer = null;
             shownMessageBox = null;
         }
@@ -183,14 +180,13 @@ namespace Microsoft.Xna.Framework.GamerServices
             }
 
             shownMessageBox = null;
-            isVisible = false;
             Console.WriteLine("[Guide] Message box answered: {0}", answer.HasValue ? answer.Value.ToString() : "cancelled");
             box.Complete(answer);
         }
 
         private static void CheckNotVisible()
         {
-            if (isVisible)
+            if (IsVisible)
                 throw new GuideAlreadyVisibleException("The Guide is already showing a message box.");
         }
     }

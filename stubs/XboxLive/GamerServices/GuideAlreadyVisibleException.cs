@@ -8,17 +8,8 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// </summary>
     public class GuideAlreadyVisibleException : Exception
     {
-        public GuideAlreadyVisibleException()
-        {
-        }
-
         public GuideAlreadyVisibleException(string message)
             : base(message)
-        {
-        }
-
-        public GuideAlreadyVisibleException(string message, Exception innerException)
-            : base(message, innerException)
         {
         }
     }

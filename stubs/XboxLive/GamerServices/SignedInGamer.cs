@@ -46,11 +46,16 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         private readonly PlayerIndex playerIndex;
 
+        /// <summary>
+        /// Signs the new gamer in: it is added to everyone.
+        /// </summary>
         private SignedInGamer(string gamertag, PlayerIndex playerIndex, bool isOnThisMachine)
         {
             Tag = gamertag;
             this.playerIndex = playerIndex;
             IsOnThisMachine = isOnThisMachine;
+            IsSignedIn = true;
+            everyone.Add(this);
         }
 
         /// <summary>
@@ -63,8 +68,6 @@ namespace Microsoft.Xna.Framework.GamerServices
                 throw new InvalidOperationException("A gamer is already signed in at " + playerIndex + ".");
 
             SignedInGamer gamer = new SignedInGamer(gamertag, playerIndex, true);
-            gamer.IsSignedIn = true;
-            everyone.Add(gamer);
 
             int position = 0;
             while (position < thisMachine.Count && thisMachine[position].PlayerIndex < playerIndex)
@@ -82,10 +85,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             CheckFree(gamertag);
 
-            SignedInGamer gamer = new SignedInGamer(gamertag, PlayerIndex.One, false);
-            gamer.IsSignedIn = true;
-            everyone.Add(gamer);
-            return gamer;
+            return new SignedInGamer(gamertag, PlayerIndex.One, false);
         }
 
         /// <summary>

@@ -9,26 +9,17 @@ namespace Microsoft.Xna.Framework.Net
     /// </summary>
     public class AvailableNetworkSession
     {
-        private readonly SharedSession session;
-        private readonly List<SignedInGamer> localGamers;
-
-        internal AvailableNetworkSession(SharedSession session, List<SignedInGamer> localGamers)
-        {
-            this.session = session;
-            this.localGamers = localGamers;
-        }
-
-        internal SharedSession Session
-        {
-            get { return session; }
-        }
+        internal readonly SharedSession Session;
 
         /// <summary>
         /// The gamers Find was called for; they are the ones who join.
         /// </summary>
-        internal List<SignedInGamer> LocalGamers
+        internal readonly List<SignedInGamer> LocalGamers;
+
+        internal AvailableNetworkSession(SharedSession session, List<SignedInGamer> localGamers)
         {
-            get { return localGamers; }
+            Session = session;
+            LocalGamers = localGamers;
         }
     }
 }

@@ -23,6 +23,5 @@ namespace Microsoft.Xna.Framework.Net
         {
             get { return gamer; }
         }
-
     }
 }

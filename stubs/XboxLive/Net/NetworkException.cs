@@ -4,21 +4,12 @@ using System;
 namespace Microsoft.Xna.Framework.Net
 {
     /// <summary>
-    /// Thrown when a session cannot be joined (it is full, has ended or is gone).
+    /// Thrown when a session cannot be joined (it is full, in progress, has ended or is gone).
     /// </summary>
     public class NetworkException : Exception
     {
-        public NetworkException()
-        {
-        }
-
         public NetworkException(string message)
             : base(message)
-        {
-        }
-
-        public NetworkException(string message, Exception innerException)
-            : base(message, innerException)
         {
         }
     }

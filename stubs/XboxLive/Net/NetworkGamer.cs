@@ -9,13 +9,13 @@ namespace Microsoft.Xna.Framework.Net
     /// </summary>
     public class NetworkGamer : Gamer
     {
-        private readonly SessionMember member;
-        private readonly NetworkSession session;
+        internal readonly SessionMember Member;
+        internal readonly NetworkSession Session;
 
         internal NetworkGamer(SessionMember member, NetworkSession session)
         {
-            this.member = member;
-            this.session = session;
+            Member = member;
+            Session = session;
         }
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         public byte Id
         {
-            get { return member.Id; }
+            get { return Member.Id; }
         }
 
         /// <summary>
@@ -31,30 +31,12 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         public bool IsLocal
         {
-            get { return member.Handle == session; }
-        }
-
-        /// <summary>
-        /// True when the gamer hosts the session.
-        /// </summary>
-        public bool IsHost
-        {
-            get { return session.Core.Host == member; }
-        }
-
-        internal SessionMember Member
-        {
-            get { return member; }
-        }
-
-        internal NetworkSession Session
-        {
-            get { return session; }
+            get { return Member.Handle == Session; }
         }
 
         internal override SignedInGamer Identity
         {
-            get { return member.Gamer; }
+            get { return Member.Gamer; }
         }
     }
 }

@@ -87,7 +87,8 @@ namespace Microsoft.Xna.Framework.Net
 
         /// <summary>
         /// Finds open sessions of the type whose properties match every set property of the filter,
-        /// leaving out sessions that the gamers' machine is already in.
+        /// leaving out sessions that the gamers' machine is already in and sessions in progress
+        /// that do not allow joining in progress.
         /// </summary>
         public static AvailableNetworkSessionCollection Find(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers,
             NetworkSessionProperties searchProperties)
@@ -100,6 +101,7 @@ namespace Microsoft.Xna.Framework.Net
             {
                 if (shared.Type == sessionType
                     && shared.OpenPublicSlots >= gamers.Count
+                    && (shared.State == NetworkSessionState.Lobby || shared.AllowJoinInProgress)
                     && shared.Properties.Matches(searchProperties)
                     && !machine.Exists(g => shared.Contains(g)))
                 {
@@ -148,22 +150,19 @@ namespace Microsoft.Xna.Framework.Net
         public static NetworkSession JoinInvited(IEnumerable<SignedInGamer> localGamers)
         {
             List<SignedInGamer> gamers = CheckGamers(localGamers);
-            SharedSession invitedTo = null;
-            foreach (SignedInGamer gamer in gamers)
-            {
-                if (invitedTo == null)
-                    invitedTo = gamer.LastInvite;
-            }
-            if (invitedTo == null)
+            SignedInGamer invitee = gamers.Find(g => g.LastInvite != null);
+            if (invitee == null)
                 throw new InvalidOperationException("None of these gamers has been invited to a session.");
 
-            return JoinShared(invitedTo, gamers, true);
+            return JoinShared(invitee.LastInvite, gamers, true);
         }
 
         private static NetworkSession JoinShared(SharedSession shared, List<SignedInGamer> gamers, bool invited)
         {
             if (!shared.IsOpen)
                 throw new NetworkException("The session has ended.");
+            if (!invited && shared.State != NetworkSessionState.Lobby && !shared.AllowJoinInProgress)
+                throw new NetworkException("The session is in progress.");
 
             foreach (SignedInGamer gamer in gamers)
             {
@@ -198,18 +197,19 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// Up to max of this machine's signed-in gamers.
+        /// Up to maxLocalGamers of this machine's signed-in gamers.
         /// </summary>
-        private static List<SignedInGamer> MachineGamers(int max)
+        private static List<SignedInGamer> MachineGamers(int maxLocalGamers)
         {
-            if (max < 1 || max > 4)
+            if (maxLocalGamers < 1 || maxLocalGamers > 4)
                 throw new ArgumentOutOfRangeException("maxLocalGamers");
 
             List<SignedInGamer> gamers = new List<SignedInGamer>();
             foreach (SignedInGamer gamer in Gamer.SignedInGamers)
             {
-                if (gamers.Count < max)
-                    gamers.Add(gamer);
+                if (gamers.Count == maxLocalGamers)
+                    break;
+                gamers.Add(gamer);
             }
 
             if (gamers.Count == 0)
@@ -237,12 +237,7 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         internal static void SendInvite(SignedInGamer sender, List<SignedInGamer> recipients)
         {
-            SharedSession invitedTo = null;
-            foreach (SharedSession shared in SharedSession.Open)
-            {
-                if (shared.Contains(sender))
-                    invitedTo = shared;
-            }
+            SharedSession invitedTo = SharedSession.Open.FindLast(s => s.Contains(sender));
             if (invitedTo == null)
                 throw new InvalidOperationException(sender.Gamertag + " is not in a network session to invite to.");
 
@@ -304,7 +299,6 @@ namespace Microsoft.Xna.Framework.Net
             foreach (NetworkSession handle in liveHandles.ToArray())
                 handle.Dispose();
 
-            SharedSession.Open.Clear();
             pendingInvites.Clear();
             acceptedInvite = null;
             SignedInGamer.ClearInvites();
@@ -344,7 +338,7 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         public bool IsHost
         {
-            get { return !isDisposed && core.Host != null && core.Host.Handle == this; }
+            get { return core.Host != null && core.Host.Handle == this; }
         }
 
         /// <summary>
@@ -373,7 +367,7 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// Kept for the game; joining is not refused while playing.
+        /// Whether Find lists and Join accepts the session while it is Playing; invites can always join.
         /// </summary>
         public bool AllowJoinInProgress
         {
@@ -441,7 +435,7 @@ namespace Microsoft.Xna.Framework.Net
         {
             CheckNotDisposed();
 
-            while (pendingEvents.Count > 0 && !isDisposed)
+            while (pendingEvents.Count > 0)
             {
                 EventArgs e = pendingEvents.Dequeue();
                 GamerJoinedEventArgs joined = e as GamerJoinedEventArgs;
@@ -539,13 +533,7 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         internal NetworkGamer ViewOf(SessionMember member)
         {
-            NetworkGamer gamer;
-            if (!views.TryGetValue(member, out gamer))
-            {
-                gamer = new NetworkGamer(member, this);
-                views[member] = gamer;
-            }
-            return gamer;
+            return views[member];
         }
 
         #endregion

@@ -11,14 +11,6 @@ namespace Microsoft.Xna.Framework.Net
         private readonly int?[] values = new int?[8];
 
         /// <summary>
-        /// The number of slots (8).
-        /// </summary>
-        public int Count
-        {
-            get { return values.Length; }
-        }
-
-        /// <summary>
         /// Gets or sets the value of a slot; null means unset.
         /// </summary>
         public int? this[int index]

@@ -55,7 +55,10 @@ namespace BrariRa.Go
                 if (last == null)
                 {
                     first = states[0];
-                    LinkBack(states[0], states[0] is BriefingState ? null : menuState);
+                    if (first is LessonProblemState)
+                    {
+                        LinkBack(first, menuState);
+                    }
                 }
                 else
                 {
@@ -76,11 +79,11 @@ namespace BrariRa.Go
         {
             BriefingState briefing = state as BriefingState;
             LessonProblemState problem = state as LessonProblemState;
-            if (briefing != null && briefing.AState == null)
+            if (briefing != null)
             {
                 briefing.AState = next;
             }
-            else if (problem != null && problem.nextState == null)
+            else if (problem != null)
             {
                 problem.nextState = next;
             }
@@ -90,11 +93,11 @@ namespace BrariRa.Go
         {
             BriefingState briefing = state as BriefingState;
             LessonProblemState problem = state as LessonProblemState;
-            if (briefing != null && back != null)
+            if (briefing != null)
             {
                 briefing.BState = back;
             }
-            else if (problem != null && problem.backState == null)
+            else if (problem != null)
             {
                 problem.backState = back;
             }

@@ -17,6 +17,9 @@ namespace BrariRa.Go
         /// </summary>
         protected IGameState currentState;
 
+        /// <summary>
+        /// Sets up a 1280x720 device, the content root and gamer services, and listens for accepted invites.
+        /// </summary>
         public GoGame()
         {
             graphics = new GraphicsDeviceManager(this);
@@ -80,7 +83,9 @@ namespace BrariRa.Go
             base.Draw(gameTime);
         }
 
-        // A gamer accepted an invite: confirm it before leaving whatever runs now.
+        /// <summary>
+        /// A gamer accepted an invite: confirm it before leaving whatever runs now.
+        /// </summary>
         private void InviteAccepted(object sender, InviteAcceptedEventArgs e)
         {
             Gamepad[] gamepads = { Gamepad.PlayerOne, Gamepad.PlayerTwo, Gamepad.PlayerThree, Gamepad.PlayerFour };

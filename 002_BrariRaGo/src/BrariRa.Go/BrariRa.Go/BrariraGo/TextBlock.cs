@@ -26,7 +26,7 @@ namespace BrariRa.Go
         /// <summary>
         /// The height of all the lines on screen.
         /// </summary>
-        public float Height { get; private set; }
+        public readonly float Height;
 
         /// <summary>
         /// Lines centered between left and right, starting at top.
@@ -65,7 +65,7 @@ namespace BrariRa.Go
             FontScales size, HAlignment alignment)
         {
             float scale = FontManager.GetScale(size, font);
-            float lineHeight = font.LineSpacing * scale;
+            float lineHeight = FontManager.GetHeight(size);
             List<string> lines = Wrap(text ?? string.Empty, font, scale, right - left);
             Vector2[] positions = new Vector2[lines.Count];
 

@@ -1,4 +1,5 @@
 using BrariRa.VirtualGamepad;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace BrariRa.Go.Tests
@@ -109,6 +110,47 @@ namespace BrariRa.Go.Tests
             game.Move(Black, PadButton.DPadRight);
             game.Press(Black, PadButton.A);
             Assert.Equal(IntersectionState.Black, game.Run(g => GameFixture.Field<Goban>(playing, "goban")[new BoardLocation(2, 1)]));
+        }
+
+        /// <summary>
+        /// A player with no pad that never moves, as a computer player on its turn.
+        /// </summary>
+        private class ComputerPlayer : Player
+        {
+            public ComputerPlayer()
+                : base(StoneColor.White)
+            {
+                gamerTag = "Computer";
+            }
+
+            public override bool Update(GameTime gameTime, StateType stateType)
+            {
+                return false;
+            }
+
+            public override void Dispose()
+            {
+            }
+        }
+
+        [Fact]
+        public void AgainstAComputerPlayerThePadKeepsTheCamera()
+        {
+            game.Reset();
+            SeriouslyPlayingState playing = game.Run(g =>
+            {
+                SeriouslyPlayingState state = new SeriouslyPlayingState(new GamePlayGoban(9),
+                    new LocalHumanPlayer(Gamepad.GetPlayer(Black), StoneColor.Black, 9), new ComputerPlayer(), null);
+                g.State = state;
+                return state;
+            });
+            game.Press(Black, PadButton.A);                 // skips the intro
+            game.Press(Black, PadButton.A);                 // black at (1,1): the computer's turn
+            game.Press(Black, PadButton.RightShoulder);
+
+            Assert.Same(playing, game.State<SeriouslyPlayingState>());
+            Assert.Equal(IntersectionState.Black, game.Run(g => GameFixture.Field<Goban>(playing, "goban")[new BoardLocation(1, 1)]));
+            Assert.True(game.Run(g => GameFixture.Field<bool>(playing, "centerOnCursor")));
         }
     }
 }

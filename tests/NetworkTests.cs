@@ -129,6 +129,13 @@ namespace BrariRa.Go.Tests
         [Fact]
         public void InvitedFriendJoiningLeadsToTheBoardSizeChoice()
         {
+            // Nobody signed in on the inviting pad: back to the main menu, hosting nothing.
+            game.Reset(false);
+            game.Run(g => g.State = new FriendInviteState(Gamepad.PlayerOne));
+            game.Frames(2);
+            Assert.NotNull(game.State<MainMenuState>());
+            Assert.False(game.Run(g => GoNetwork.Instance.IsInSession));
+
             RemoteMachine remote = InviteFriendAndJoin();
 
             Assert.Equal("Player One", game.Run(g => remote.Session.RemoteGamers[0].Gamertag));
@@ -207,6 +214,17 @@ namespace BrariRa.Go.Tests
 
             game.Press(Pad, PadButton.A);
             Assert.NotNull(game.State<MainMenuState>());
+
+            // Leaving during the board size choice, as B is pressed there, shows the disconnect screen too.
+            remote = InviteFriendAndJoin();
+            game.Run(g =>
+            {
+                remote.Session.Dispose();
+                g.Later(1, () => VirtualPads.Press(Pad, PadButton.B));
+                g.Later(3, () => VirtualPads.Release(Pad, PadButton.B));
+            });
+            game.Frames(5);
+            Assert.True(game.Run(g => g.State is ConfirmStateChangeState && ((ConfirmStateChangeState)g.State).IsDiscoState));
         }
     }
 }

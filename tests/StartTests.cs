@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace BrariRa.Go.Tests
@@ -20,6 +21,56 @@ namespace BrariRa.Go.Tests
 
             Assert.Equal(new[] { typeof(IntroState), typeof(FadeInState), typeof(MainMenuState) }, seen[0..3]);
             Assert.IsType<MainMenuState>(game.Run(g => GameState.DefaultState));
+        }
+
+        /// <summary>
+        /// A state that pushes the state it is given once, or ends when it is given none.
+        /// </summary>
+        private class PushingState : GameState
+        {
+            private GameState next;
+            private bool pushed;
+
+            public PushingState(GameState next)
+            {
+                this.next = next;
+            }
+
+            public bool IsDisposed
+            {
+                get { return SpriteBatch.IsDisposed; }
+            }
+
+            protected override void OnUpdate(GameTime gameTime)
+            {
+                if (next == null)
+                    EndState();
+                else if (!pushed)
+                    PushState(next);
+                pushed = true;
+            }
+
+            protected override void OnRender()
+            {
+            }
+        }
+
+        [Fact]
+        public void AStatePushedOnTheDefaultStateEndsBackToItWhole()
+        {
+            game.Reset();
+            PushingState lower = game.Run(g =>
+            {
+                PushingState state = new PushingState(new PushingState(null));
+                GameState.DefaultState = state;
+                g.State = state;
+                return state;
+            });
+            game.Frames(3);
+
+            Assert.Same(lower, game.Run(g => g.State));
+            Assert.False(game.Run(g => lower.IsDisposed));
+            game.Reset();
         }
     }
 }

@@ -111,6 +111,7 @@ namespace BrariRa.Go.Tests
             Problem[] tesuji = game.Run(g => library.GetProblems(content, "Tesuji", 20, 5));
             Assert.Equal("The Net", Assert.Single(tesuji).Title);
             Assert.Equal(2, game.Run(g => library.GetProblems(content, "Random", 20, 5)).Length);
+            Assert.Single(game.Run(g => library.GetProblems(content, "Random", 20, 1)));
             Assert.Empty(game.Run(g => library.GetProblems(content, "Tesuji", 25, 5)));
         }
     }

@@ -69,6 +69,12 @@ namespace BrariRa.Go
         /// <param name="gameTime">Provides a snapshot of timing values.</param>
         protected override void OnUpdate(GameTime gameTime)
         {
+            if (loginNeeded)
+            {
+                EndState();
+                return;
+            }
+
             if (firstUpdate)
             {
                 List<SignedInGamer> gamers = new List<SignedInGamer>();

@@ -185,8 +185,8 @@ namespace BrariRa.Go
             // Allow for class-specific resources
             OnDispose();
 
-            // Dispose of all resources of lower states
-            if (lowerState != null)
+            // Dispose of all resources of lower states, but the default state, which is switched to
+            if (lowerState != null && lowerState != DefaultState)
                 lowerState.Dispose();
         }
         /// <summary>

@@ -152,11 +152,11 @@ namespace BrariRa
         }
 
         /// <summary>
-        /// Creates a new <see cref="Gamepad"/> for the given index.
+        /// Gets the <see cref="Gamepad"/> for the given index.
         /// </summary>
         public static Gamepad GetPlayer(int i)
         {
-            return new Gamepad(i);
+            return new Gamepad[] { PlayerOne, PlayerTwo, PlayerThree, PlayerFour }[i];
         }
 
         /// <summary>

@@ -309,6 +309,7 @@ namespace BrariRa.Go
                     delegate() { return new MainMenuState(); },
                     delegate() { return null; },
                     ((LocalHumanPlayer)localPlayer).Gamepad, "Your Opponent\nHas Been Disconnected"));
+                return;
             }
 
            

@@ -43,7 +43,7 @@ namespace BrariRa.Go
 
             List<Problem> problems = new List<Problem>();
 
-            while (index >= 0)
+            while (index >= 0 && problems.Count < maxNumber)
             {
                 if (!Library[index].Equals(searchTarget))
                 {

@@ -308,7 +308,7 @@ namespace BrariRa.Go
         {
             if (this.net == null)
             {
-                this.currentCameraController = this.PlayerToGamepad(this.IsBlackTurn ? playerOne : playerTwo);
+                this.currentCameraController = this.PlayerToGamepad(this.IsBlackTurn ? playerOne : playerTwo) ?? this.currentCameraController;
             }
 
             if (this.centerOnCursor)

@@ -44,10 +44,14 @@ namespace BrariRa.Go.Tests
             protected override void OnUpdate(GameTime gameTime)
             {
                 if (next == null)
+                {
                     EndState();
+                }
                 else if (!pushed)
+                {
                     PushState(next);
-                pushed = true;
+                    pushed = true;
+                }
             }
 
             protected override void OnRender()

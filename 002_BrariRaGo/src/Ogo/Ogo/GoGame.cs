@@ -88,9 +88,8 @@ namespace BrariRa.Go
         /// </summary>
         private void InviteAccepted(object sender, InviteAcceptedEventArgs e)
         {
-            Gamepad[] gamepads = { Gamepad.PlayerOne, Gamepad.PlayerTwo, Gamepad.PlayerThree, Gamepad.PlayerFour };
             IGameState runningState = currentState;
-            currentState = new ConfirmAcceptInviteState(() => runningState, gamepads[(int)e.Gamer.PlayerIndex]);
+            currentState = new ConfirmAcceptInviteState(() => runningState, Gamepad.GetPlayer((int)e.Gamer.PlayerIndex));
         }
     }
 }

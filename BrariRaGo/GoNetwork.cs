@@ -88,7 +88,7 @@ namespace BrariRa.Go
         /// Gets the next action received from the opponent,
         /// or NoAction if no new action is availible
         /// </summary>
-        /// <returns>The next NetworkActon</returns>
+        /// <returns>The next NetworkAction</returns>
         public NetworkAction GetAction()
         {
             if (session != null && !session.IsDisposed)

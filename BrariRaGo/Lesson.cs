@@ -100,7 +100,7 @@ namespace BrariRa.Go
 
             }
 
-            // Sequentially date paired states.
+            // Sequentially link paired states.
             if( briefing != null )
                 briefing.AState = ! hasProblem ? ( hasCapTitle ? capTitle : nextState ) : problem;
 

@@ -350,7 +350,7 @@ namespace BrariRa.Go
 
         protected override void OnRender()
         {
-            bool computerIsPlaying = currentNode != null &&
+            bool isPlayersTurn = currentNode != null &&
                                      player.StoneColor != currentNode.Color &&
                                      player.StoneColor != StoneColor.None;
 
@@ -358,7 +358,7 @@ namespace BrariRa.Go
             GraphicsDevice.Clear(Color.Black);
             boardRenderer.Render(camera,
                                  player.CursorLocation,
-                                 computerIsPlaying ? player.StoneColor : StoneColor.None,
+                                 isPlayersTurn ? player.StoneColor : StoneColor.None,
                                  StateType.Playing);
 
             GraphicsDevice.Viewport = textViewport;

@@ -51,10 +51,10 @@ namespace BrariRa.Go
                     {
                         // This is the 2nd pass, so we're done scoring, so end state.
                         KillMarkedFormations();
-                        float score1, score2;
-                        this.goban.ScoreBoard(out score1, out score2);
-                        EndState(new GameOverState(score2,
-                            score1,
+                        float whiteScore, blackScore;
+                        this.goban.ScoreBoard(out whiteScore, out blackScore);
+                        EndState(new GameOverState(blackScore,
+                            whiteScore,
                             this.playerOne,
                             this.playerTwo,
                             this.net));

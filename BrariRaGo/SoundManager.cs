@@ -101,9 +101,9 @@ namespace BrariRa.Go
             }
         }
 
-        public void PlayUninterruptibleFX(SoundFX shoopdawoop)
+        public void PlayUninterruptibleFX(SoundFX fx)
         {
-            Cue returnCue = soundBank.GetCue(fxCueNames[shoopdawoop]);
+            Cue returnCue = soundBank.GetCue(fxCueNames[fx]);
 
             returnCue.Play();
         }

@@ -140,14 +140,14 @@ namespace BrariRa.Matchmaking
         // read a peer's acceptance notice and send players that match invitation
         private void ReadConfirmInviteCommand(NetworkGamer sender)
         {
-            byte senderID = packetReader.ReadByte();
+            byte inviterId = packetReader.ReadByte();
 
-            NetworkGamer other = matchingSession.FindGamerById(senderID);
+            NetworkGamer inviter = matchingSession.FindGamerById(inviterId);
 
-            if (other == null || currentState != MatchmakingState.IsSuperpeer)
+            if (inviter == null || currentState != MatchmakingState.IsSuperpeer)
                 return;
 
-            MakeMatch(sender, other);
+            MakeMatch(sender, inviter);
         }
 
         private void MakeMatch(NetworkGamer sender, NetworkGamer other)

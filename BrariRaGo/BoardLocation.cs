@@ -26,12 +26,12 @@ namespace BrariRa.Go
             {
                 if(!Char.IsLetter(value))
                     throw new ArgumentException("Letter was set to a non letter character");
-                if (Char.ToLower(value) < (int)'i')
-                    letterCoordinate = ((int)Char.ToLower(value)) - 97 + 1;
+                if (Char.ToLower(value) < 'i')
+                    letterCoordinate = Char.ToLower(value) - 97 + 1;
                 else if (Char.ToLower(value) == 'i')
                     throw new ArgumentException("Letter was set to 'J' or 'j'");
                 else //Letters after 'I'
-                    letterCoordinate = ((int)Char.ToLower(value)) - 1 - 97 + 1;
+                    letterCoordinate = Char.ToLower(value) - 1 - 97 + 1;
             }
         }
 

@@ -370,9 +370,6 @@ namespace BrariRa.Go
                     currentStoneEffect.Parameters["View"].SetValue(camera.GetViewMatrix());
                     currentStoneEffect.Parameters["Projection"].SetValue(camera.GetProjectionMatrix());
                     currentStoneEffect.Parameters["Texture"].SetValue(stoneTexture);
-                    Matrix lightView = Matrix.CreateLookAt(PointLightSource, Vector3.Zero, Vector3.Up);
-                    Matrix lightProjectionMatrix = Matrix.CreatePerspectiveFieldOfView((float)Math.PI / 4,
-                            1f, 0.01f, DepthMapFarClip);
 
                     RenderModelWithEffect(stoneModel, currentStoneEffect);
                 }
@@ -389,7 +386,7 @@ namespace BrariRa.Go
                 currentCursorEffect = stoneEffect;
                 currentCursorEffect.Parameters["alpha"].SetValue(CursorAlpha);
                 currentCursorEffect.Parameters["Texture"].SetValue(cursorColor == StoneColor.White ?
-                    stoneTexWhite as Texture : stoneTexBlack as Texture);
+                    stoneTexWhite : stoneTexBlack);
                 currentCursorEffect.Parameters["CrossMark"].SetValue(false);
                 currentCursorEffect.Parameters["CircleMark"].SetValue(false);
                 cursor = stoneModel;

@@ -83,7 +83,7 @@ namespace BrariRa.Go
             
             this.viewMatrix = Matrix.CreateLookAt(this.position+adjust*dorsal,
                                                 this.focus+adjust*dorsal, this.dorsal);
-            this.projectionMatrix = Matrix.CreatePerspectiveFieldOfView(AZIMUTH_UPPER_BOUND,
+            this.projectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4,
                                                     this.viewport.AspectRatio,
                                                     NEAR_PLANE, FAR_PLANE);
             dorsal = Vector3.Up;
@@ -98,7 +98,7 @@ namespace BrariRa.Go
             this.dorsal.Z = 0;
             this.viewMatrix = Matrix.CreateLookAt(this.position + adjust*dorsal,
                                                     lookat + adjust*dorsal, up);
-            this.projectionMatrix = Matrix.CreatePerspectiveFieldOfView(AZIMUTH_UPPER_BOUND,
+            this.projectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4,
                                                     this.viewport.AspectRatio,
                                                     NEAR_PLANE, FAR_PLANE);
         }

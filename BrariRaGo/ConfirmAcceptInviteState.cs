@@ -34,16 +34,16 @@ namespace BrariRa.Go
 
             //Positioning!
             int buttonSize = (int)(Math.Min(ViewRect.Height, ViewRect.Width) * 0.1);
-            aRect = new Rectangle((int)((float)ViewRect.Width * 0.1f), (int)((float)ViewRect.Height * 0.5f), buttonSize, buttonSize);
-            bRect = new Rectangle((int)((float)ViewRect.Width * 0.8f), aRect.Y, aRect.Width, aRect.Height);
-            confirmPos = new Vector2((float)aRect.X + (float)aRect.Width, (float)aRect.Y + (float)aRect.Height / 2);
+            aRect = new Rectangle((int)(ViewRect.Width * 0.1f), (int)(ViewRect.Height * 0.5f), buttonSize, buttonSize);
+            bRect = new Rectangle((int)(ViewRect.Width * 0.8f), aRect.Y, aRect.Width, aRect.Height);
+            confirmPos = new Vector2(aRect.X + aRect.Width, aRect.Y + (float)aRect.Height / 2);
             confirmOrigin = new Vector2(0, textFont.MeasureString(ConfirmMessage).Y / 2);
             cancelPos = new Vector2(bRect.X, bRect.Y + bRect.Height / 2);
             cancelOrigin = new Vector2(textFont.MeasureString(cancelMessage).X, textFont.MeasureString(cancelMessage).Y / 2);
             titleFontScale = FontManager.GetScale(FontScales.Regular, titleFont);
             textFontScale = FontManager.GetScale(FontScales.Regular, textFont);
                         
-            titleBox = new Rectangle((int)((float)ViewRect.Width * 0.2f), (int)((float)ViewRect.Height * 0.1f), (int)((float)ViewRect.Width * 0.6f), (int)((float)ViewRect.Height * 0.3f));
+            titleBox = new Rectangle((int)(ViewRect.Width * 0.2f), (int)(ViewRect.Height * 0.1f), (int)(ViewRect.Width * 0.6f), (int)(ViewRect.Height * 0.3f));
             titleSet = TextBlock.GetVCenteredPositionedStringSet(titleMessage, titleBox, titleFont, HAlignment.Center, FontScales.Regular);
 
             IsDiscoState = false;
@@ -94,9 +94,7 @@ namespace BrariRa.Go
                 RemoteHumanPlayer remotePlayer = new RemoteHumanPlayer(StoneColor.White);
 
                 localPlayer.ActionPerformed += new PlayerActionHandler(GoNetwork.Instance.LocalPlayerActionPerformed);
-                Player[] players = new Player[] { localPlayer, remotePlayer };
-
-                EndState(new NetworkBoardSizeSelectorState(players[0], players[1]));
+                EndState(new NetworkBoardSizeSelectorState(localPlayer, remotePlayer));
                 
             }
 

@@ -5,8 +5,8 @@ namespace BrariRa.Go
 {
     public static class Defines
     {
-        public static readonly Microsoft.Xna.Framework.Color MenuBackgroundColorModulation =
-            new Microsoft.Xna.Framework.Color(100, 100, 100);
+        public static readonly Color MenuBackgroundColorModulation =
+            new Color(100, 100, 100);
         public static readonly string[] FineSkillLevel = {"Newbie 30k - 26k",
                                                             "Beginner 25k - 21k",
                                                             "Novice 20k - 16k",

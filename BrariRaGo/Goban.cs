@@ -64,7 +64,7 @@ namespace BrariRa.Go
             zobristHash = new byte[zobristHashLength];
             for (int i = 0; i < zobristHash.Length; i++)
             {
-                zobristHash[i] = (byte)0;
+                zobristHash[i] = 0;
             }
         }
 

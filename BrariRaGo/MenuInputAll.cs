@@ -54,94 +54,94 @@ namespace BrariRa.Go
             {
                 this.MoveUp = canMove && (
                     Gamepad.PlayerOne.DPad.Up == ButtonState.Pressed ||
-                    Gamepad.PlayerOne.ThumbSticks.Left.Y > 0.7f ||
+                    Gamepad.PlayerOne.ThumbSticks.Left.Y > MOVE_THREASHOLD ||
                     Keyboard.GetState().IsKeyDown(Keys.Up));
 
                 this.MoveDown = canMove && (
                     Gamepad.PlayerOne.DPad.Down == ButtonState.Pressed ||
-                    Gamepad.PlayerOne.ThumbSticks.Left.Y < -0.7f ||
+                    Gamepad.PlayerOne.ThumbSticks.Left.Y < -MOVE_THREASHOLD ||
                     Keyboard.GetState().IsKeyDown(Keys.Down));
 
                 this.MoveLeft = canMove && (
                     Gamepad.PlayerOne.DPad.Left == ButtonState.Pressed ||
-                    Gamepad.PlayerOne.ThumbSticks.Left.X < -0.7f ||
+                    Gamepad.PlayerOne.ThumbSticks.Left.X < -MOVE_THREASHOLD ||
                     Keyboard.GetState().IsKeyDown(Keys.Left));
 
                 this.MoveRight = canMove && (
                     Gamepad.PlayerOne.DPad.Right == ButtonState.Pressed ||
-                    Gamepad.PlayerOne.ThumbSticks.Left.X > 0.7f ||
+                    Gamepad.PlayerOne.ThumbSticks.Left.X > MOVE_THREASHOLD ||
                     Keyboard.GetState().IsKeyDown(Keys.Right));
 
                 this.MoveUp = this.MoveUp ||
                     (canMove && (
                         Gamepad.PlayerTwo.DPad.Up == ButtonState.Pressed ||
-                        Gamepad.PlayerTwo.ThumbSticks.Left.Y > 0.7f ||
+                        Gamepad.PlayerTwo.ThumbSticks.Left.Y > MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Up)));
 
                 this.MoveDown = this.MoveDown ||
                     (canMove && (
                         Gamepad.PlayerTwo.DPad.Down == ButtonState.Pressed ||
-                        Gamepad.PlayerTwo.ThumbSticks.Left.Y < -0.7f ||
+                        Gamepad.PlayerTwo.ThumbSticks.Left.Y < -MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Down)));
 
                 this.MoveLeft = this.MoveLeft ||
                     (canMove && (
                         Gamepad.PlayerTwo.DPad.Left == ButtonState.Pressed ||
-                        Gamepad.PlayerTwo.ThumbSticks.Left.X < -0.7f ||
+                        Gamepad.PlayerTwo.ThumbSticks.Left.X < -MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Left)));
 
                 this.MoveRight = this.MoveRight ||
                     (canMove && (
                         Gamepad.PlayerTwo.DPad.Right == ButtonState.Pressed ||
-                        Gamepad.PlayerTwo.ThumbSticks.Left.X > 0.7f ||
+                        Gamepad.PlayerTwo.ThumbSticks.Left.X > MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Right)));
 
                 this.MoveUp = this.MoveUp ||
                     (canMove && (
                         Gamepad.PlayerThree.DPad.Up == ButtonState.Pressed ||
-                        Gamepad.PlayerThree.ThumbSticks.Left.Y > 0.7f ||
+                        Gamepad.PlayerThree.ThumbSticks.Left.Y > MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Up)));
 
                 this.MoveDown = this.MoveDown ||
                     (canMove && (
                         Gamepad.PlayerThree.DPad.Down == ButtonState.Pressed ||
-                        Gamepad.PlayerThree.ThumbSticks.Left.Y < -0.7f ||
+                        Gamepad.PlayerThree.ThumbSticks.Left.Y < -MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Down)));
 
                 this.MoveLeft = this.MoveLeft ||
                     (canMove && (
                         Gamepad.PlayerThree.DPad.Left == ButtonState.Pressed ||
-                        Gamepad.PlayerThree.ThumbSticks.Left.X < -0.7f ||
+                        Gamepad.PlayerThree.ThumbSticks.Left.X < -MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Left)));
 
                 this.MoveRight = this.MoveRight ||
                     (canMove && (
                         Gamepad.PlayerThree.DPad.Right == ButtonState.Pressed ||
-                        Gamepad.PlayerThree.ThumbSticks.Left.X > 0.7f ||
+                        Gamepad.PlayerThree.ThumbSticks.Left.X > MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Right)));
 
                 this.MoveUp = this.MoveUp ||
                     (canMove && (
                         Gamepad.PlayerFour.DPad.Up == ButtonState.Pressed ||
-                        Gamepad.PlayerFour.ThumbSticks.Left.Y > 0.7f ||
+                        Gamepad.PlayerFour.ThumbSticks.Left.Y > MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Up)));
 
                 this.MoveDown = this.MoveDown ||
                     (canMove && (
                         Gamepad.PlayerFour.DPad.Down == ButtonState.Pressed ||
-                        Gamepad.PlayerFour.ThumbSticks.Left.Y < -0.7f ||
+                        Gamepad.PlayerFour.ThumbSticks.Left.Y < -MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Down)));
 
                 this.MoveLeft = this.MoveLeft ||
                     (canMove && (
                         Gamepad.PlayerFour.DPad.Left == ButtonState.Pressed ||
-                        Gamepad.PlayerFour.ThumbSticks.Left.X < -0.7f ||
+                        Gamepad.PlayerFour.ThumbSticks.Left.X < -MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Left)));
 
                 this.MoveRight = this.MoveRight ||
                     (canMove && (
                         Gamepad.PlayerFour.DPad.Right == ButtonState.Pressed ||
-                        Gamepad.PlayerFour.ThumbSticks.Left.X > 0.7f ||
+                        Gamepad.PlayerFour.ThumbSticks.Left.X > MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Right)));
 
                 this.Select = Gamepad.PlayerOne.ButtonClick(Buttons.A) ||
@@ -201,22 +201,22 @@ namespace BrariRa.Go
                 {
                     this.MoveUp = this.MoveUp || (canMove && (
                         g.DPad.Up == ButtonState.Pressed ||
-                        g.ThumbSticks.Left.Y > 0.7f ||
+                        g.ThumbSticks.Left.Y > MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Up)));
 
                     this.MoveDown = this.MoveDown || (canMove && (
                         g.DPad.Down == ButtonState.Pressed ||
-                        g.ThumbSticks.Left.Y < -0.7f ||
+                        g.ThumbSticks.Left.Y < -MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Down)));
 
                     this.MoveLeft = this.MoveLeft || (canMove && (
                         g.DPad.Left == ButtonState.Pressed ||
-                        g.ThumbSticks.Left.X < -0.7f ||
+                        g.ThumbSticks.Left.X < -MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Left)));
 
                     this.MoveRight = this.MoveRight || (canMove && (
                         g.DPad.Right == ButtonState.Pressed ||
-                        g.ThumbSticks.Left.X > 0.7f ||
+                        g.ThumbSticks.Left.X > MOVE_THREASHOLD ||
                         Keyboard.GetState().IsKeyDown(Keys.Right)));
 
                     this.Select = this.Select || g.ButtonClick(Buttons.A) ||

@@ -65,8 +65,8 @@ namespace BrariRa.Go
 		            // will be filled with this stone played
 
 		            if (GetLiberties(neighbor).Count == 0) {
+		                kills += EnumerateFormation(neighbor).Count;
 		                KillFormation(neighbor, stone);
-		                kills++;
 		            }
 		        }
 		    }
@@ -191,14 +191,15 @@ namespace BrariRa.Go
 
 		private void BouzyDilate (int[,] bouzyMap)
 		{
+			int[,] previousMap = (int[,])bouzyMap.Clone ();
 			for (int i = 0; i < size; i++) {
 				for (int j = 0; j < size; j++) {
 					int dilation = 0;
 					
-					if (BouzyCanDilate (bouzyMap, i, j, StoneColor.White, out dilation)) {
+					if (BouzyCanDilate (previousMap, i, j, StoneColor.White, out dilation)) {
 						bouzyMap [i, j] -= dilation;
 					} else {
-						if (BouzyCanDilate (bouzyMap, i, j, StoneColor.Black, out dilation)) {
+						if (BouzyCanDilate (previousMap, i, j, StoneColor.Black, out dilation)) {
 							bouzyMap [i, j] += dilation;
 						}
 					}
@@ -342,18 +343,19 @@ namespace BrariRa.Go
 		
 		private void BouzyErode (int[,] bouzyMap)
 		{
+			int[,] previousMap = (int[,])bouzyMap.Clone ();
 			for (int i = 0; i < size; i++) {
 				for (int j = 0; j < size; j++) {
 					int erosion = 0;
 					
-					if (BouzyCanErode (bouzyMap, i, j, StoneColor.White, out erosion)) {
+					if (BouzyCanErode (previousMap, i, j, StoneColor.White, out erosion)) {
 						bouzyMap [i, j] += erosion;
 						if (bouzyMap [i, j] > 0) {
 							bouzyMap [i, j] = 0;
 						}
 					}
 					
-					if (BouzyCanErode (bouzyMap, i, j, StoneColor.Black, out erosion)) {
+					if (BouzyCanErode (previousMap, i, j, StoneColor.Black, out erosion)) {
 						bouzyMap [i, j] -= erosion;
 						if (bouzyMap [i, j] < 0) {
 							bouzyMap [i, j] = 0;

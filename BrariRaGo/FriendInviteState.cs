@@ -120,7 +120,7 @@ namespace BrariRa.Go
             if (joined)
             {
                 Goban goban = new GamePlayGoban();
-                LocalHumanPlayer p1 = new LocalHumanPlayer(Gamepad.PlayerOne, StoneColor.Black, goban.size);
+                LocalHumanPlayer p1 = new LocalHumanPlayer(controllingPlayer, StoneColor.Black, goban.size);
                 RemoteHumanPlayer p2 = new RemoteHumanPlayer(StoneColor.White);
                 p1.ActionPerformed += GoNetwork.Instance.LocalPlayerActionPerformed;
                 // bring up size selector

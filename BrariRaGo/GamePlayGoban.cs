@@ -54,6 +54,9 @@ namespace BrariRa.Go
 			//Return to the original board state if it's not the current color's turn
 			if (stone != currentColor) {
 				ApplyZobristHash (currentHash);
+				if (kills > 0) {
+					captures [stone] -= kills;
+				}
 				return MoveResult.OutOfOrderTurn;
 			}
 			

@@ -89,7 +89,7 @@ namespace BrariRa.Go
                     starPoints.Add(new BoardLocation(size - 2, 3));
                     starPoints.Add(new BoardLocation(size - 2, size - 2));
 
-                    if (size < sideCenterStarPointThreshold && size % 2 == 0)
+                    if (size < sideCenterStarPointThreshold && size % 2 == 1)
                     {
                         // side points are placed on the sides for distance
                         starPoints.Add(new BoardLocation((size / 2 + 1), (size / 2 + 1)));
@@ -98,7 +98,7 @@ namespace BrariRa.Go
                         starPoints.Add(new BoardLocation((size / 2 + 1), 3));
                         starPoints.Add(new BoardLocation((size / 2 + 1), size - 2));
                     }
-                    else if (size % 2 == 0)
+                    else if (size % 2 == 1)
                     {
                         starPoints.Add(new BoardLocation((size / 2 + 1), (size / 2 + 1)));
                     }
@@ -108,12 +108,12 @@ namespace BrariRa.Go
                 else       // for larger boards the side points are pushed in
                 {
                     List<BoardLocation> starPoints = new List<BoardLocation>();
-                    starPoints.Add(new BoardLocation(3, 3));
-                    starPoints.Add(new BoardLocation(3, size - 2));
-                    starPoints.Add(new BoardLocation(size - 2, 3));
-                    starPoints.Add(new BoardLocation(size - 2, size - 2));
+                    starPoints.Add(new BoardLocation(4, 4));
+                    starPoints.Add(new BoardLocation(4, size - 3));
+                    starPoints.Add(new BoardLocation(size - 3, 4));
+                    starPoints.Add(new BoardLocation(size - 3, size - 3));
 
-                    if (size < sideCenterStarPointThreshold && size % 2 == 0)
+                    if (size < sideCenterStarPointThreshold && size % 2 == 1)
                     {
                         // side points are placed on the sides for distance
                         starPoints.Add(new BoardLocation((size / 2 + 1), (size / 2 + 1)));
@@ -122,7 +122,7 @@ namespace BrariRa.Go
                         starPoints.Add(new BoardLocation((size / 2 + 1), 4));
                         starPoints.Add(new BoardLocation((size / 2 + 1), size - 3));
                     }
-                    else if (size % 2 == 0)
+                    else if (size % 2 == 1)
                     {
                         starPoints.Add(new BoardLocation((size / 2 + 1), (size / 2 + 1)));
                     }
@@ -250,6 +250,7 @@ namespace BrariRa.Go
                 return (byte[])zobristHash.Clone();
             
             // internal board must be updated with the stones that have been placed
+            Array.Clear(zobristHash, 0, zobristHashLength);
             for (int i=0; i<size; i++)
             {
                 for (int j=0;j<size;j++)
@@ -320,9 +321,13 @@ namespace BrariRa.Go
         
         public override bool Equals(object obj)
         {
+            byte[] otherHash = (obj is Goban) ? ((Goban)obj).zobristHash : obj as byte[];
+            if (otherHash == null || otherHash.Length != zobristHashLength)
+                return false;
+
             for (int i = 0; i < zobristHashLength; i++)
             {
-                if ((zobristHash[i] ^ ((byte[])obj)[i]) != 0)
+                if ((zobristHash[i] ^ otherHash[i]) != 0)
                     return false;
             }
             return true;

@@ -162,6 +162,7 @@ namespace BrariRa.Go
             if( !isLoaded )
             {
                 logo = Content.Load<Texture2D>("logo");
+                effect.Dispose();
                 effect = Content.Load<Effect>("introEffect");
                 effect.Parameters["Projection"].SetValue(projection);
                 effect.Parameters["View"].SetValue(view);

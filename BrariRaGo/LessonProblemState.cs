@@ -103,9 +103,9 @@ namespace BrariRa.Go
             camera = new Camera(boardViewport, 0f, MathHelper.PiOver2, 4f);
             fontScale = FontManager.GetScale(FontScales.Small, spriteFont);
 
-            successOrigin = new Vector2(0f, spriteFont.MeasureString(successMessage).X / 2f);
-            failureOrigin = new Vector2(0f, spriteFont.MeasureString(failMessage).X / 2f);
-            pressAOrigin = new Vector2(0f, spriteFont.MeasureString(continueMessage).X / 2f);
+            successOrigin = new Vector2(0f, spriteFont.MeasureString(successMessage).Y / 2f);
+            failureOrigin = new Vector2(0f, spriteFont.MeasureString(failMessage).Y / 2f);
+            pressAOrigin = new Vector2(0f, spriteFont.MeasureString(continueMessage).Y / 2f);
 
             messagePosition = new Vector2(textTitleSafe.X + (ViewRect.Width * 0.025f),
                                           textTitleSafe.Y + (ViewRect.Height * 0.2f));

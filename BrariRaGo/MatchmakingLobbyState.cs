@@ -275,7 +275,7 @@ namespace BrariRa.Go
 
             if (currentPeer >= peers.Count)
             {
-                currentPeer = peers.Count - 1;
+                currentPeer = Math.Max(0, peers.Count - 1);
             }
 
             peersInvalid = true;

@@ -57,9 +57,9 @@ namespace BrariRa.Go
 
         public override void Dispose()
         {
+            GoNetwork.Instance.SomeoneLeft -= Disconnect;
             if (GoNetwork.Instance.IsInSession)
             {
-                GoNetwork.Instance.SomeoneLeft -= Disconnect;
                 GoNetwork.Instance.Dispose();
             }
         }

@@ -117,7 +117,7 @@ namespace BrariRa.Go
         {
             audioEngine.Update();
 
-            for (int i = 0; i < activeCues.Count; i++)
+            for (int i = activeCues.Count - 1; i >= 0; i--)
             {
                 if (!activeCues[i].IsPaused && !activeCues[i].IsPlaying)
                 {

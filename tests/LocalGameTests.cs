@@ -70,9 +70,9 @@ namespace BrariRa.Go.Tests
 
             GameOverState over = game.State<GameOverState>();
             Assert.NotNull(over);
-            // Black: one stone taken, one dead stone, White's pass stone, and all 79 empty points as territory;
+            // Black: one stone taken, one dead stone, White's pass stone, and the corner point it encloses as territory;
             // White: Black's pass stone and komi.
-            Assert.Equal(3 + 79, GameFixture.Field<float>(over, "blackScore"));
+            Assert.Equal(3 + 1, GameFixture.Field<float>(over, "blackScore"));
             Assert.Equal(1.5f, GameFixture.Field<float>(over, "whiteScore"));
             Assert.True(GameFixture.Field<bool>(over, "playerOneWon"));
 
